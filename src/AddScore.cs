@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AddScore : MonoBehaviour {
+
+    void MouseDown()
+    {
+        Ligas.Instance.AddScore(100);
+    }
+}
