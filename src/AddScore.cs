@@ -4,6 +4,6 @@ public class AddScore : MonoBehaviour {
 
     void MouseDown()
     {
-        Ligas.Instance.AddScore(100);
+        Ligas.Instance.AddScore(100, true);
     }
 }

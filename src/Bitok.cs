@@ -297,7 +297,7 @@ public class Bitok : MonoBehaviour {
                 //проверка на коллайдеры шаров (все шары кроме биты)
                 foreach (Ball tek in Main.instance.CBalls)
                 {
-                    if (tek.Type != BallType.Cue)
+                    if (tek.Type != Ball.BallType.Bitok)
                     {
                         float dist = Vector2.Distance(tek.transform.position, mp);
                         if (dist < 0.5f)
@@ -344,7 +344,7 @@ public class Bitok : MonoBehaviour {
             print(mp);
             foreach (Ball tek in Main.instance.CBalls)
             {
-                if (tek.Type != BallType.Cue)
+                if (tek.Type != Ball.BallType.Bitok)
                 {
                     float dist = Vector2.Distance(tek.transform.position, mp);
                     if (dist < 0.5f)
@@ -384,14 +384,16 @@ public class Bitok : MonoBehaviour {
         Rules.instance.isHandBall = false;
         inHand = false;
         hand.SetActive(false);
-        // This package is built but not sent in the code shown.
+        // The opponent's table replays this strike from the same spot.
         if (Players.CurrentPlayer == Players.Player1)
         {
             Package p = new Package();
             p.AddString("CMD", "Force");
             p.AddFloat("x", (direct.normalized * force).x);
             p.AddFloat("y", (direct.normalized * force).y);
-         
+            p.AddFloat("px", transform.position.x);
+            p.AddFloat("py", transform.position.y);
+            Net.AddSystemData(p);
         }
         setCueOffset(0);
         // The strike sound depends on force: below 500, 500–999, 1000–1349, and 1350 or more.

@@ -59,7 +59,7 @@ public class BonusManager : MonoBehaviour {
         }
     }
 
-    public void SetBonus(FortuneCell.eType type, int count, string bonusId, int id)
+    public void SetBonus(FortuneCell.eType type, int count, string bonusId, int id = 0)
     {
         bonuses.Add(new BonusConfig(type, count, bonusId, id));
         // Shows at once only when idle and this is the sole entry; otherwise OnHide reaches it.

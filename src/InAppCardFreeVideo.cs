@@ -189,7 +189,7 @@ public class InAppCardFreeVideo : MonoBehaviour
 			AddCountAds();
 			GetCountAds();
 			barr.Set2(countAds,countAds,countMax,countMax);
-			// The pack is granted only for smilespack and starterpack; other SKUs only count
+			// The pack is granted only for smilespack and startpack; other SKUs only count
 			// views.
 			if (countAds>=countMax)
 			{
@@ -197,7 +197,7 @@ public class InAppCardFreeVideo : MonoBehaviour
 				{
 					IAAPAndroid.GetSmilePack(true);
 				}
-				if (sku==IAAPAndroid.SKU.starterpack)
+				if (sku==IAAPAndroid.SKU.startpack)
 				{
 					IAAPAndroid.GetStartPack(true);
 				}

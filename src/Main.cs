@@ -493,12 +493,12 @@ public class Main : MonoBehaviour {
 
         mt.IsKicked = false;
 
-        // F holds every ball whose Type is not Empty. It is the list the Rules analysis receives.
+        // F holds every ball whose Type is not Null. It is the list the Rules analysis receives.
         List<Ball> F = new List<Ball>();
 
         foreach (Ball ball in CBalls) {
 
-            if (ball.Type != Ball.BallType.Empty) {
+            if (ball.Type != Ball.BallType.Null) {
                 F.Add(ball);
             }
 

@@ -115,6 +115,9 @@ public class champLider : MonoBehaviour {
 
    public void LoadPhoto()
     {
+        PhotoCache.OnLoadPhoto -= OnLoadSprite;
+        PhotoCache.OnLoadPhoto += OnLoadSprite;
+        PhotoCache.GetPhoto(login);
     }
 
 
