@@ -145,6 +145,7 @@ namespace UnityEngine
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
     }
 
     public struct Color
