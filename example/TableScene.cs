@@ -106,6 +106,8 @@ public static class TableScene
         FoxObject();
         Obj("SoundCache", Vector3.zero).AddComponent<SoundCache>().Sounds = new List<SoundCache.SoundItem>();
 
+        // The cue's turn time is set before the first turn starts.
+        CueManager cues = Obj("CueManager", Vector3.zero).AddComponent<CueManager>();
         GameObject game = Obj("Game", Vector3.zero);
         Main main = game.AddComponent<Main>();
         game.AddComponent<Rules>();
@@ -122,7 +124,8 @@ public static class TableScene
             Obj("Cushion", pos, null, "board").AddComponent<BoxCollider2D>().size = size;
         }
 
-        // Pockets take the balls; the AI aims at the marks at their mouths (layer 2 until it looks).
+        // Pockets take the balls; the AI aims at a mark in each, small enough that a ball touching it
+        // is in the pocket (marks are on layer 2 until the AI looks).
         List<GameObject> marks = new List<GameObject>();
         foreach (Vector2 p in new[] { new Vector2(-6.05f, 3.05f), new Vector2(0f, 3.25f), new Vector2(6.05f, 3.05f),
                                       new Vector2(-6.05f, -3.05f), new Vector2(0f, -3.25f), new Vector2(6.05f, -3.05f) })
@@ -132,11 +135,10 @@ public static class TableScene
             CircleCollider2D hole = pocket.AddComponent<CircleCollider2D>();
             hole.radius = p.x == 0f ? 0.3f : 0.35f;
             hole.isTrigger = true;
-            Vector2 mouth = p.x == 0f ? new Vector2(0f, Mathf.Sign(p.y) * 2.95f) : new Vector2(Mathf.Sign(p.x) * 5.8f, Mathf.Sign(p.y) * 2.8f);
-            GameObject mark = Obj("PocketAI", mouth, null, "luzaAI");
+            GameObject mark = Obj("PocketAI", p, null, "luzaAI");
             mark.layer = 2;
             CircleCollider2D m = mark.AddComponent<CircleCollider2D>();
-            m.radius = 0.15f;
+            m.radius = hole.radius - 0.05f;
             m.isTrigger = true;
             marks.Add(mark);
         }
@@ -196,7 +198,6 @@ public static class TableScene
         main.kickPanel = BuildKickPanel(bitok);
         BuildHint(bitok);
 
-        CueManager cues = Obj("CueManager", Vector3.zero).AddComponent<CueManager>();
         cues.cue = bitok.cue.GetComponent<SpriteRenderer>();
         cues.cue_kick = cues.cue;
         cues.cue1 = cues.cue2 = Blank;

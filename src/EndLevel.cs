@@ -63,7 +63,7 @@ public class EndLevel : MonoBehaviour {
         // The animation starts from the experience held when this screen was created, not the live
         // Stats value.
         currentExp = currentExpFromEndLevel;
-        currentLevel = Stats.level;
+        currentLevel = levelExpExpFromEndLevel;
         curLevelText.text = currentLevel.ToString();
         nextLevelText.text = (currentLevel + 1).ToString();
 
@@ -174,7 +174,7 @@ public class EndLevel : MonoBehaviour {
         totalExpFromEndLevel = Stats.totalExp;
         currentExpFromEndLevel = Stats.GetCurrentExpFromExp(Stats.totalExp);
         levelExpExpFromEndLevel = Stats.level;
-        nextExpFromEndLevel = Stats.GetNextExp(Stats.totalExp);
+        nextExpFromEndLevel = Stats.GetLevelExpFromTotalExp(Stats.totalExp);
     }
 
     // Update is called once per frame
@@ -188,7 +188,7 @@ public class EndLevel : MonoBehaviour {
             // for the total reached so far.
             if ((int)currentExp >= nextExpFromEndLevel)
             {
-                int next = Stats.GetNextExp(totalExpFromEndLevel + (int)currentExpToTotal);
+                int next = Stats.GetLevelExpFromTotalExp(totalExpFromEndLevel + (int)currentExpToTotal);
                 currentExpToTotal = 0;
                 // Keeps the remainder, e.g. 125 against a cost of 120 leaves 5 on the new level.
                 currentExp = (int)currentExp - nextExpFromEndLevel;

@@ -165,6 +165,8 @@ public class Main : MonoBehaviour {
 
                 Players.Player2.SetNewTime(30);
                 Players.Player2.SetInfo("Guest$" + UnityEngine.Random.Range(1000,10000), 0, "001");
+                // From here on it is a game against the computer, as the lobby's fallback to BOT.
+                session.typeGame = session.eTypeGame.ai;
                 ai.enabled = true;
                 Players.SetPlayer1();
                 Rules.instance.StartGame();
