@@ -31,7 +31,7 @@ public static class Program
             TableScene.ServerPort = int.Parse(server.Split(':')[1]);
         }
 
-        MouseEvent touch = MouseEvent.Instance;
+        Engine.ExecutionOrder[typeof(MouseEvent)] = -100;
         TableScene.Register();
         bool online = type == session.eTypeGame.online;
         if (online && !SignIn()) return 1;

@@ -39,7 +39,7 @@ public abstract class GameTest : IDisposable
         Back.scenes.Clear();
         IAAPAndroid.isSuccess = false;
         TableScene.Register();
-        MouseEvent touch = MouseEvent.Instance;
+        Engine.ExecutionOrder[typeof(MouseEvent)] = -100;
     }
 
     public virtual void Dispose()

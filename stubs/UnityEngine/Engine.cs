@@ -16,6 +16,9 @@ namespace UnityEngine
         public static float FrameTime = 0.02f;
         /// <summary>Exceptions thrown by scripts; the engine logs them and goes on, as it does.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
+        /// <summary>Script execution order, as in the project's settings: lower runs first; scripts
+        /// not named here run at 0, in the order they were created.</summary>
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 
         internal static bool BuildingAsset;
         static int loading;
@@ -114,7 +117,8 @@ namespace UnityEngine
             PlayerPrefs.Flush();
         }
 
-        static IEnumerable<Component> Live() => comps.ToArray().Where(c => c.live && !c.destroyed && c is MonoBehaviour);
+        static IEnumerable<Component> Live() => comps.Where(c => c.live && !c.destroyed && c is MonoBehaviour)
+            .OrderBy(c => ExecutionOrder.TryGetValue(c.GetType(), out int order) ? order : 0).ToArray();
 
         static void RunStarts()
         {
