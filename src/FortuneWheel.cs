@@ -75,9 +75,9 @@ public class FortuneWheel : MonoBehaviour {
         {
             bool isRepeat = false;
 			FortuneCell _cell = prefCells [UnityEngine.Random.Range (0, prefCells.Count)];
+            if (_cell.Chance > chance || (_cell.isUnlocked && Prefs.GetInt(_cell.nameBonus) == 1)) { isRepeat = true; repeat++; }
             foreach (FortuneCell cell in cells)
             {
-                // With no cells yet the checks never run, so the first slot accepts any prefab.
                 if ((cell.Type == _cell.Type && cell.Count == _cell.Count) || _cell.Chance > chance || (_cell.isUnlocked && Prefs.GetInt(_cell.nameBonus) == 1))
                 {
                     isRepeat = true;
