@@ -58,6 +58,8 @@ public class FacebookLogin : AdapterLogin {
 
     void onInitComplete() {
         if (!Singleton<SPFacebook>.Instance.IsLoggedIn) {
+            SPFacebook.OnAuthCompleteAction -= Login;
+            SPFacebook.OnAuthCompleteAction += Login;
             Singleton<SPFacebook>.Instance.Login();
         }
         else {
@@ -70,6 +72,8 @@ public class FacebookLogin : AdapterLogin {
 
     void Login(FB_LoginResult result) {
         if (result.IsSucceeded) {
+            SPFacebook.OnUserDataRequestCompleteAction -= SPFacebook_OnUserDataRequestCompleteAction;
+            SPFacebook.OnUserDataRequestCompleteAction += SPFacebook_OnUserDataRequestCompleteAction;
             Singleton<SPFacebook>.Instance.LoadUserData();
         }
         else {

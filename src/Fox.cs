@@ -187,6 +187,7 @@ public class Fox : MonoBehaviour {
                 break;
             case "GetUserPhoto":
                 byte[] photo = prm.GetByteArray("photo");
+                askedPhotos.Remove(prm.GetUtfString("login"));
                 PhotoCache.AddPhoto(prm.GetUtfString("login"), photo != null && photo.Length > 0 ? Tools.CreateSprite(photo, prm.GetUtfString("login")) : null);
                 break;
             case "Chat":
@@ -273,7 +274,8 @@ public class Fox : MonoBehaviour {
     }
 
     /// <summary>
-    /// Asks once per login; PhotoCache keeps the answer.
+    /// Asks once per login until the answer comes; PhotoCache keeps it, and asks again only after
+    /// RemovePhoto.
     /// </summary>
     public static void GetUserPhoto(string login) {
         if (Instance == null || !isLogin || string.IsNullOrEmpty(login) || !Instance.askedPhotos.Add(login)) {

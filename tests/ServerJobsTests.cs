@@ -1,0 +1,409 @@
+using System.Linq;
+using System.Threading;
+using SA.Common.Pattern;
+using Sfs2X.Entities.Data;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The jobs that go through the game server: sign-in, photos, names, championship, global chat,
+/// settings sync; each against the stand-in server running in this process.
+/// </summary>
+public class ServerJobsTests : ServerTest
+{
+    static readonly Vector2 Size = new Vector2(1.5f, 0.8f);
+
+    static ISFSObject UserStat(string login)
+    {
+        ISFSObject stat = null;
+        Fox.Instance.OnGetUserStat += s => stat = s;
+        Fox.GetUserStat(login);
+        Assert.True(Engine.RunUntil(() => stat != null, Reply));
+        return stat;
+    }
+
+    static AvatarCard Avatar(Vector3 at, Color32 color)
+    {
+        AvatarCard card = TableScene.Btn("Avatar", at, Size).gameObject.AddComponent<AvatarCard>();
+        card.tagItem = "Avatar";
+        card.nameItem = "a1";
+        card.imgContent = TableScene.Spr("Image", at, card.transform);
+        card.imgContent.sprite = Tools.CreateSprite(Png(6, 6, color), "a1");
+        return Wire(card);
+    }
+
+    // ---- 14: sign-in ----
+
+    [Fact]
+    public void GuestSignInIsSavedAndUsedOnTheNextStart()
+    {
+        SignIn();
+        string login = Fox.loginUser;
+        Assert.StartsWith("guest", login);
+        Assert.Equal(login, Players.Player1.Name);
+        Assert.Equal("guest", Prefs.GetString("autologin"));
+        Assert.Equal(login, Prefs.GetString("Login"));
+
+        Restart();
+        LoginScreen();
+        Assert.True(Engine.RunUntil(() => Fox.isLogin, Reply));
+        Assert.Equal(login, Fox.loginUser);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void FacebookAndGoogleMakeTheirAccountsAndLogOutEndsTheSession()
+    {
+        SPFacebook.TestUserId = "1001";
+        SPFacebook.TestUserName = "Ann";
+        SPFacebook.TestUserPhoto = "file://" + PngFile("fb.png", 40, 20, new Color32(200, 0, 0, 255));
+        GooglePlayConnection.TestPlayerId = "2002";
+        GooglePlayConnection.TestPlayerName = "Bob";
+        Vector3 facebook = new Vector3(-4, 0, -1), google = new Vector3(0, 0, -1), exit = new Vector3(4, 0, -1);
+        LoginScreen(() =>
+        {
+            TableScene.Btn("Facebook", facebook, Size).gameObject.AddComponent<FacebookLogin>().providerID = FacebookLogout.providerID;
+            TableScene.Btn("Google", google, Size).gameObject.AddComponent<GoogleLogin>().providerID = GoogleLogout.providerID;
+            LogOut logOut = TableScene.Btn("LogOut", exit, Size).gameObject.AddComponent<LogOut>();
+            logOut.Open = logOut.gameObject.AddComponent<OpenScene>();
+            logOut.Open.scene = "Login";
+        });
+
+        Tap(facebook);
+        Assert.True(Engine.RunUntil(() => Fox.isLogin, Reply));
+        Assert.Equal("fbID_1001", Fox.loginUser);
+        Assert.Equal("Ann", Players.Player1.Name);
+        Assert.Equal("facebook", Prefs.GetString("autologin"));
+        PhotoCache.GetPhoto("fbID_1001");
+        Assert.True(Engine.RunUntil(() => PhotoCache.Photos.ContainsKey("fbID_1001"), Reply));
+        Assert.Equal(128, PhotoCache.Photos["fbID_1001"].texture.width);
+
+        Tap(exit);
+        Assert.False(Fox.isLogin);
+        Assert.False(Singleton<SPFacebook>.Instance.IsLoggedIn);
+        Assert.Equal(string.Empty, Prefs.GetString("autologin"));
+
+        Tap(google);
+        Assert.True(Engine.RunUntil(() => Fox.isLogin, Reply));
+        Assert.Equal("gID_2002", Fox.loginUser);
+        Assert.Equal("Bob", Players.Player1.Name);
+        Assert.Equal(-1, UserStat("fbID_1001").GetInt("id"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    // ---- 20: avatars and camera photo ----
+
+    [Fact]
+    public void ChosenAvatarAndCameraPhotoReachOtherDevices()
+    {
+        Vector3 cardAt = new Vector3(-3, 0, -1), cameraAt = new Vector3(3, 0, -1);
+        AvatarCard card = null;
+        GetAndroidPhoto camera = null;
+        SignIn(() =>
+        {
+            card = Avatar(cardAt, new Color32(0, 0, 255, 255));
+            camera = Wire(TableScene.Btn("Camera", cameraAt, Size).gameObject.AddComponent<GetAndroidPhoto>());
+        });
+        Device other = NewDevice();
+        SFSObject ask = P("login", Fox.loginUser);
+
+        Tap(cardAt);
+        Assert.Same(card.imgContent.sprite, Players.Player1.Photo);
+        byte[] sent = card.imgContent.sprite.texture.EncodeToPNG();
+        Assert.Equal(sent, other.AskUntil("GetUserPhoto", ask, r => r.GetByteArray("photo").Length > 0).GetByteArray("photo"));
+
+        AndroidCamera.ImageFile = PngFile("camera.png", 300, 200, new Color32(0, 200, 0, 255));
+        Tap(cameraAt);
+        Assert.Equal(100, camera.sprIco.sprite.texture.width);
+        byte[] photo = other.AskUntil("GetUserPhoto", ask, r => !r.GetByteArray("photo").SequenceEqual(sent)).GetByteArray("photo");
+        Assert.Equal(camera.sprIco.sprite.texture.EncodeToPNG(), photo);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // ---- 21: change of name ----
+
+    [Fact]
+    public void ChangedNameIsCleanedAndTheServerUsesIt()
+    {
+        SignIn();
+        Statistic stat = null;
+        Open(() =>
+        {
+            stat = TableScene.Obj("Statistic", Vector3.zero).AddComponent<Statistic>();
+            stat.ligabar = Wire(TableScene.Obj("LigaBar", Vector3.zero, stat.transform).AddComponent<LigaBar>());
+            Wire(stat);
+        });
+        Frames(1);
+        Assert.Equal(Fox.loginUser, stat.InputName.text);
+
+        stat.InputName.text = " Ann-Lee! ";
+        stat.OnChangeName();
+        Assert.Equal("AnnLee", stat.NameText.text);
+        Fox.SendToChat("hi", "global");
+        Assert.True(Engine.RunUntil(() => Chat.GetMessages().Count == 1, Reply));
+        Assert.Equal("AnnLee", Chat.GetMessages()[0].name);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // ---- 23: championship ----
+
+    [Fact]
+    public void ChampionshipEnrolsShowsBoardsAndEndsWithPlaceGoalAndBonus()
+    {
+        Serve(4);
+        Ligas.isLocal = false;
+        Ligas.numLiga = 1;
+        Ligas.nextLigaNum = 1;
+        Device rival = NewDevice();
+        rival.Ask("StartChamp", P("id", 1));
+        rival.Send("SetScoreChamp", P("score", 30, "win", true, "leave", false));
+        Assert.Equal(30, rival.Next("GetScoreChamp").GetInt("score"));
+
+        SignIn();
+        startChamp start = null;
+        Open(() => start = Wire(TableScene.Obj("StartChamp", Vector3.zero).AddComponent<startChamp>()));
+        Assert.True(Engine.RunUntil(() => !start.gameObject.activeSelf, Reply));
+        Assert.True(start.Liga1.activeSelf);
+        Assert.False(start.Liga2.activeSelf);
+
+        champLobby lobby = null;
+        champEnd end = null;
+        Open(() =>
+        {
+            GameObject lider = Engine.Prefab(() => Lider("Lider").gameObject);
+            end = TableScene.Obj("ChampEnd", Vector3.zero).AddComponent<champEnd>();
+            end.me = Lider("Me", end.transform);
+            end.users = Enumerable.Range(0, 3).Select(i => Lider("Row" + i, end.transform)).ToList();
+            end.goalINT = new[] { 0, 1000, 5000, 10000 };
+            end.goalOK = Tools.CreateSprite(Png(1, 1, new Color32(0, 255, 0, 255)), "ok");
+            end.goalFail = Tools.CreateSprite(Png(1, 1, new Color32(255, 0, 0, 255)), "fail");
+            end.bonuses = TableScene.Obj("BonusMenu", Vector3.zero).AddComponent<Bonuses>();
+            end.BonusMenu = end.bonuses.gameObject;
+            end.BonusMenu.SetActive(false);
+            Wire(end).gameObject.SetActive(false);
+            lobby = TableScene.Obj("ChampLobby", Vector3.zero).AddComponent<champLobby>();
+            lobby.LiderObj = lider;
+            lobby.endChampScene = end.gameObject;
+            Wire(lobby);
+        });
+        Assert.True(Engine.RunUntil(() => lobby.Liders.GetComponentsInChildren<champLider>().Length == 2
+            && lobby.Top100List.GetComponentsInChildren<champLider>(true).Length == 2, Reply));
+        champLider best = lobby.Liders.GetComponentsInChildren<champLider>().Single(l => l.numPos == 1);
+        Assert.Equal(rival.Login, best.login);
+        Assert.Equal("30", best.score.text);
+        Assert.Equal(2, lobby.LidersAll.GetComponentsInChildren<champLider>().Length);
+        Frames(50);
+        Assert.InRange(Stats.SecondTimeToEndChamp, 1, 4);
+        Assert.False(lobby.finishPanel.activeSelf);
+
+        Thread.Sleep(Stats.SecondTimeToEndChamp * 1000); // the period ends on the server's clock
+        Assert.True(Engine.RunUntil(() => end.me.num.text == "2", Reply));
+        Assert.False(lobby.gameObject.activeSelf);
+        Assert.Equal("TOP 2", end.topText.text);
+        Assert.Same(end.goalOK, end.sprGoal.sprite);
+        Assert.Equal("1 000", end.goalText.text);
+        Assert.Equal(rival.Login, end.users[0].login);
+        Assert.Equal(Fox.loginUser, end.users[1].login);
+        Assert.True(end.bonuses.isGlobalSettings);
+        Assert.True(rival.Ask("getLidersChampOfEnd", P()).GetBool("endchamp"));
+        Assert.False(rival.Ask("getLidersChampOfEnd", P()).GetBool("endchamp"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    static champLider Lider(string name, Transform parent = null)
+    {
+        champLider l = TableScene.Obj(name, Vector3.zero, parent).AddComponent<champLider>();
+        l.colorsLevel = new Color32[6];
+        l.width = 0.5f;
+        l.noadded = parent != null;
+        Wire(l).level.text = "1";
+        return l;
+    }
+
+    // ---- 24: global chat ----
+
+    [Fact]
+    public void GlobalChatSendsReceivesFiltersAndShowsProfiles()
+    {
+        loc.default_language = SystemLanguage.English;
+        SignIn();
+        Device other = NewDevice();
+        other.Ask("SendPref", P("pref", P("type", "int", "id", 1, "key", "countWins", "value", 7)));
+        chatIn chat = null;
+        ChatLastMessage last = null;
+        Open(() =>
+        {
+            GameObject message = Engine.Prefab(() =>
+            {
+                chatMessage m = Wire(TableScene.Obj("Message", Vector3.zero).AddComponent<chatMessage>());
+                m.lineWidth = 0.3f;
+                m.NormalWidth = 1f;
+                Pad("Photo", new Vector3(-1f, -0.5f, -1f), m.transform).tag = "photoZone";
+                return m.gameObject;
+            });
+            chat = TableScene.Obj("Chat", Vector3.zero).AddComponent<chatIn>();
+            chat.idChat = "global";
+            chat.messagePrefab = message;
+            chat.globalButton = Pad("Global", new Vector3(7.5f, 3.5f, -1f), chat.transform);
+            chat.flagButton = Pad("Flag", new Vector3(7.5f, 2.5f, -1f), chat.transform);
+            chat.langFilters.Add(new chatIn.LangFilter { lang = SystemLanguage.English, icon = TableScene.Blank });
+            chat.info = TableScene.Obj("UserInfo", new Vector3(6f, 0f), chat.transform).AddComponent<chatUserInfo>();
+            chat.info.gameObject.AddComponent<Animator>();
+            chat.info.but_addFriend = Pad("AddFriend", new Vector3(6f, -3f, -1f), chat.info.transform);
+            Wire(chat.info);
+            Wire(chat);
+            last = TableScene.Obj("LastMessage", new Vector3(0f, -4.5f)).AddComponent<ChatLastMessage>();
+            last.chanel = "global";
+            Wire(last);
+        });
+        Frames(1);
+        Assert.Equal("English", chat.filter);
+
+        chat.input.text = " Hello from here ";
+        chat.SendMessageToChat();
+        Assert.True(Engine.RunUntil(() => chat.messages.Count == 1, Reply));
+        Assert.Equal("Hello from here", chat.messages[0].message.text);
+        Assert.Equal(Fox.loginUser + ": Hello from...", last.text.text);
+
+        other.Send("SendToChat", P("text", "Privet", "id", "global", "lang", "Russian", "level", 3));
+        Assert.True(Engine.RunUntil(() => last.text.text == other.Login + ": Privet", Reply));
+        Assert.Single(chat.messages);
+        Tap(chat.globalButton.transform.position);
+        Assert.Equal(2, chat.messages.Count);
+
+        Frames(20); // the list slides into place
+        Tap(chat.messages[1].transform.Find("Photo").position);
+        Assert.Equal(other.Login, chat.info.login);
+        Assert.True(Engine.RunUntil(() => chat.info.activButton, Reply));
+        Assert.Equal("7", chat.info.wins.text);
+        Assert.True(chat.info.battleButton.activeSelf);
+
+        Tap(chat.info.but_addFriend.transform.position);
+        Assert.Equal(other.Login, PlayerPrefs.GetString("friendsList"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    // ---- 27: settings sync ----
+
+    [Fact]
+    public void SettingsAreQueuedKeptOverARestartSentAndDropped()
+    {
+        Stats.countWins = 5; // not signed in yet: it waits in the queue
+        Assert.Single(Prefs.Instance.prefs);
+
+        Restart();
+        SignIn();
+        Stats.countGames = 9;
+        Assert.Equal(2, Prefs.Instance.prefs.Count);
+        Assert.True(Engine.RunUntil(() => Prefs.Instance.prefs.Count == 0, Reply));
+        ISFSObject stat = NewDevice().Ask("GetUserStat", P("login", Fox.loginUser));
+        Assert.Equal(5, stat.GetInt("wins"));
+        Assert.Equal(9, stat.GetInt("countgames"));
+    }
+
+    // ---- 28: player photos ----
+
+    [Fact]
+    public void PhotosAreAskedOnceCachedAndAnnouncedToEveryListener()
+    {
+        SignIn();
+        Device other = NewDevice();
+        other.Send("ChangePhoto", P("photo", Png(5, 5, new Color32(255, 0, 0, 255))));
+        other.Sync();
+        chatUserInfo[] cards = null;
+        Open(() => cards = Enumerable.Range(0, 3).Select(i => Wire(TableScene.Obj("Card" + i, Vector3.zero).AddComponent<chatUserInfo>())).ToArray());
+        int announced = 0;
+        PhotoCache.OnLoadPhoto += p => announced += p.login == other.Login ? 1 : 0;
+
+        foreach (chatUserInfo c in cards.Take(2)) { c.login = other.Login; c.LoadPhoto(); }
+        Assert.True(Engine.RunUntil(() => cards.Take(2).All(c => c.photo.sprite != TableScene.Blank), Reply));
+        Assert.Equal(5, cards[0].photo.sprite.texture.width);
+        Assert.Same(cards[0].photo.sprite, cards[1].photo.sprite);
+        PhotoCache.GetPhoto(Fox.loginUser);
+        Assert.True(Engine.RunUntil(() => PhotoCache.Photos.ContainsKey(Fox.loginUser), Reply));
+        Assert.Equal(1, announced);
+
+        cards[2].login = other.Login;
+        cards[2].LoadPhoto();
+        Assert.Same(cards[0].photo.sprite, cards[2].photo.sprite);
+    }
+
+    // ---- what the jobs rest on ----
+
+    [Fact]
+    public void NewAvatarIsAskedAgainAfterItsOldPhotoWasCached()
+    {
+        Vector3 cardAt = new Vector3(0, 0, -1);
+        SignIn(() => Avatar(cardAt, new Color32(0, 0, 255, 255)));
+        string me = Fox.loginUser;
+        PhotoCache.GetPhoto(me);
+        Assert.True(Engine.RunUntil(() => PhotoCache.Photos.ContainsKey(me), Reply));
+        Assert.Null(PhotoCache.Photos[me]);
+
+        Tap(cardAt);
+        PhotoCache.GetPhoto(me);
+        Assert.True(Engine.RunUntil(() => PhotoCache.Photos.ContainsKey(me), Reply));
+        Assert.Equal(6, PhotoCache.Photos[me].texture.width);
+    }
+
+    [Fact]
+    public void WrongPasswordOrUnknownAccountIsRefused()
+    {
+        Device first = NewDevice();
+        Device again = new Device(Server.Port);
+        Assert.Contains("Wrong password", again.SignIn(first.Login, "nope", false));
+        Assert.Contains("No account", again.SignIn("guest999", first.Password, false));
+        Assert.Null(again.SignIn("fbID_7", "hash7"));
+        Assert.Contains("Wrong password", again.SignIn("fbID_7", "other"));
+        Assert.Null(again.SignIn(first.Login, first.Password, false));
+        Assert.Equal(first.Login, again.Login);
+        again.Dispose();
+    }
+
+    [Fact]
+    public void UserStatIsTheAskedUsersOwnAndTellsInGameOrOffline()
+    {
+        Device asker = NewDevice(), player = NewDevice(), rival = NewDevice();
+        asker.Ask("SendPref", P("pref", P("type", "int", "id", 1, "key", "countWins", "value", 3)));
+        player.Ask("SendPref", P("pref", P("type", "int", "id", 1, "key", "countWins", "value", 8)));
+        player.Ask("SendPref", P("pref", P("type", "int", "id", 2, "key", "level", "value", 4)));
+        ISFSObject stat = asker.Ask("GetUserStat", P("login", player.Login));
+        Assert.Equal(8, stat.GetInt("wins"));
+        Assert.Equal(4, stat.GetInt("level"));
+        Assert.True(stat.GetInt("id") > 0);
+
+        player.Send("FindRandomGame", P("name", "P", "level", 4, "cue", "002"));
+        rival.Send("FindRandomGame", P("name", "R", "level", 1, "cue", "001"));
+        rival.Next("StartGame");
+        Assert.Equal(-2, asker.Ask("GetUserStat", P("login", player.Login)).GetInt("id"));
+        player.Dispose();
+        Assert.Equal(-1, asker.AskUntil("GetUserStat", P("login", player.Login), r => r.GetInt("id") == -1).GetInt("id"));
+    }
+
+    [Fact]
+    public void RandomGamePairsTheTwoWaitingAndForwardsOnlyWithinTheRoom()
+    {
+        Device a = NewDevice(), b = NewDevice(), c = NewDevice();
+        a.Send("FindRandomGame", P("name", "Ann", "level", 3, "cue", "002"));
+        a.Sync();
+        b.Send("FindRandomGame", P("name", "Bob", "level", 1, "cue", "001"));
+        ISFSObject atA = a.Next("StartGame"), atB = b.Next("StartGame");
+        Assert.True(atA.GetBool("first"));
+        Assert.False(atB.GetBool("first"));
+        Assert.Equal(b.Login, atA.GetUtfString("login"));
+        Assert.Equal("Ann", atB.GetUtfString("name"));
+        Assert.Equal("002", atB.GetUtfString("cue"));
+
+        c.Send("FindRandomGame", P("name", "Cid", "level", 2, "cue", "001"));
+        a.Send("SystemData", P("data", P("CMD", "Revanch")));
+        Assert.Equal("Revanch", b.Next("SystemData").GetSFSObject("data").GetUtfString("CMD"));
+        b.Send("LeaveRoom", P());
+        b.Sync();
+        a.Send("SystemData", P("data", P("CMD", "Force")));
+        a.Sync();
+        b.Sync();
+        c.Sync();
+        Assert.False(b.Has("SystemData"));
+        Assert.False(c.Has("SystemData"));
+    }
+}
