@@ -172,6 +172,9 @@ public class Bonuses : MonoBehaviour {
     void MouseDown()
     {
 
+            // A championship prize belongs to no local league.
+            if (!Ligas.Instance.ligas.ContainsKey(currentBonus.id))
+                currentBonus.Get();
       
             foreach (Ligas.Liga liga in Ligas.Instance.ligas.Values)
             {

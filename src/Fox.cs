@@ -139,6 +139,8 @@ public class Fox : MonoBehaviour {
         Players.Player1.Login = loginUser;
         Players.Player1.Level = Stats.level;
         pendingInfo = null;
+        // Settings queued before sign-in (or in an earlier run) go up from now on.
+        Prefs.Instance.timeOut = 0f;
         print("Signed in: " + loginUser);
     }
 

@@ -205,6 +205,11 @@ public class ServerJobsTests : ServerTest
         Assert.Equal(rival.Login, end.users[0].login);
         Assert.Equal(Fox.loginUser, end.users[1].login);
         Assert.True(end.bonuses.isGlobalSettings);
+        Wire(end.bonuses);
+        int coins = Stats.Coins;
+        end.SendMessage("MouseDown");
+        end.bonuses.SendMessage("MouseDown");
+        Assert.Equal(coins + 1000, Stats.Coins);
         Assert.True(rival.Ask("getLidersChampOfEnd", P()).GetBool("endchamp"));
         Assert.False(rival.Ask("getLidersChampOfEnd", P()).GetBool("endchamp"));
         Assert.Empty(Engine.Errors);
@@ -293,8 +298,8 @@ public class ServerJobsTests : ServerTest
 
         Restart();
         SignIn();
+        Assert.True(Engine.RunUntil(() => !PlayerPrefs.GetString("PrefsList").Contains("countWins"), Reply));
         Stats.countGames = 9;
-        Assert.Equal(2, Prefs.Instance.prefs.Count);
         Assert.True(Engine.RunUntil(() => Prefs.Instance.prefs.Count == 0, Reply));
         ISFSObject stat = NewDevice().Ask("GetUserStat", P("login", Fox.loginUser));
         Assert.Equal(5, stat.GetInt("wins"));
