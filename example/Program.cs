@@ -74,14 +74,21 @@ public static class Program
             TableScene.Btn("Guest", new Vector3(0, 0, -1f), new Vector2(3f, 1f)).gameObject.AddComponent<GuestLogin>().providerID = GuestLogout.providerID;
         });
         Engine.LoadScene("Login");
-        Engine.RunUntil(() => Fox.isConnected, 50);
+        RealTime(() => Fox.isConnected, 50);
         if (!Fox.isConnected) { Console.WriteLine("No server at " + TableScene.ServerHost + ":" + TableScene.ServerPort); return false; }
-        if (!Engine.RunUntil(() => Fox.isLogin, 25))
+        if (!RealTime(() => Fox.isLogin, 25))
         {
             Autoplay.Tap(new Vector3(0, 0));
-            Engine.RunUntil(() => Fox.isLogin, 250);
+            RealTime(() => Fox.isLogin, 250);
         }
+        if (!Fox.isLogin) Console.WriteLine("Sign-in failed");
         return Fox.isLogin;
+    }
+
+    /// <summary>Frames at the engine's pace, while the server answers in real time.</summary>
+    static bool RealTime(Func<bool> condition, int frames)
+    {
+        return Engine.RunUntil(() => { Thread.Sleep((int)(Engine.FrameTime * 1000)); return condition(); }, frames);
     }
 }
 

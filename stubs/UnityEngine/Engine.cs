@@ -120,10 +120,11 @@ namespace UnityEngine
         static IEnumerable<Component> Live() => comps.Where(c => c.live && !c.destroyed && c is MonoBehaviour)
             .OrderBy(c => ExecutionOrder.TryGetValue(c.GetType(), out int order) ? order : 0).ToArray();
 
+        /// <summary>A script whose object was destroyed before its first frame never starts.</summary>
         static void RunStarts()
         {
             foreach (Component c in Live())
-                if (!c.started && c.live && !c.destroyed) { c.started = true; Call(c, "Start"); }
+                if (!c.started && c.live && !c.destroyed && !Doomed(c)) { c.started = true; Call(c, "Start"); }
         }
 
         // ---- lifecycle ----
@@ -184,6 +185,9 @@ namespace UnityEngine
             if (obj == null) return;
             destroys.Add((obj, Time.time + t));
         }
+
+        static bool Doomed(Component c) =>
+            destroys.Any(d => d.time <= Time.time + 1e-6f && (d.obj == c || d.obj == c.gameObject));
 
         static void RunDestroys()
         {
