@@ -372,9 +372,6 @@ namespace UnityEngine
             return go;
         }
 
-        internal static IEnumerable<Component> SceneComponents() =>
-            comps.Where(c => !c.destroyed && c.owner.activeInHierarchy).ToArray();
-
         internal static IEnumerable<T> All<T>() where T : Component => comps.OfType<T>().Where(c => !c.destroyed && c.owner.activeInHierarchy);
 
         internal static void RequestScene(string name) { pendingScene = name; }

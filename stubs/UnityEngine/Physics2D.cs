@@ -184,6 +184,8 @@ namespace UnityEngine
                 minRadius = Math.Min(minRadius, own.radius);
                 if (own.enabled) circles.Add((own, b));
             }
+            Dictionary<Collider2D, int> order = new Dictionary<Collider2D, int>();
+            for (int i = 0; i < circles.Count; i++) order[circles[i].c] = i;
             int steps = Math.Clamp((int)Math.Ceiling(maxMove / (minRadius * 0.25f)), 1, 400);
             float h = dt / steps;
             for (int s = 0; s < steps; s++)
@@ -200,7 +202,7 @@ namespace UnityEngine
                         bool moving = body.velocity != Vector2.zero || (otherBody != null && otherBody.velocity != Vector2.zero);
                         if (!moving) continue;
                         // Each pair of moving circles is met once, from the first of the two.
-                        if (otherBody != null && other is CircleCollider2D && circles.FindIndex(x => x.c == other) < i) continue;
+                        if (otherBody != null && order.TryGetValue(other, out int j) && j < i) continue;
                         Touch(a, body, other, otherBody, events);
                     }
                 }
