@@ -470,6 +470,13 @@ public class Rules : MonoBehaviour
                     isWinPlayer1 = true;
                 }
             }
+            // As for Player1: the group is cleared and the 8 drops, but with a cue-ball foul.
+            if ((isStrip && countSolidBalls == 0 || isSolid && countStripBalls == 0) && ball.Type == Ball.BallType.Ball8 && ball.IsOnLuza && !isFirstMove && isFoul)
+            {
+                foul8Ball = true;
+                isFoul = true;
+                isWinPlayer1 = true;
+            }
         }
         
 

@@ -97,6 +97,9 @@ public class RulesTests : GameTest
         Shot(true, 3, 2, 8, new[] { 8 }); P2();
         Assert.True(R.isWinPlayer1 && R.foul8Ball);
 
+        Shot(true, 3, 0, 8, new[] { 8, 0 }); P2();
+        Assert.True(R.isWinPlayer1 && !R.isWinPlayer2);
+
         Shot(null, 7, 7, 8, new[] { 8 }); P1();
         Assert.True(R.isWinPlayer2);
     }
