@@ -36,6 +36,15 @@ public class OnlineTests : ServerTest
         return r;
     }
 
+    /// <summary>A request and its answer: what this device sent before is done on the server.</summary>
+    static void RoundTrip()
+    {
+        bool answered = false;
+        Fox.Instance.OnGetUserStat += r => answered = true;
+        Fox.GetUserStat(Fox.loginUser);
+        Assert.True(Engine.RunUntil(() => answered, Reply));
+    }
+
     /// <summary>Signs in, opens the online table, is paired with the peer and agrees the stake.</summary>
     void Meet()
     {
@@ -44,6 +53,7 @@ public class OnlineTests : ServerTest
         session.Create(0, session.eTypeGame.online, false);
         Engine.LoadScene(TableScene.Name);
         Frames(2);
+        RoundTrip();
         peer = NewDevice();
         peer.Send("FindRandomGame", P("name", "Rival", "level", 3, "cue", "002"));
         Assert.False(peer.Next("StartGame").GetBool("first"));
@@ -173,6 +183,7 @@ public class OnlineTests : ServerTest
         Assert.True(Main.instance.ai.enabled);
         Assert.Equal(session.eState.startGame, session.Instance.state);
         Assert.False(Fox.inRoom);
+        RoundTrip();
 
         peer = NewDevice();
         peer.Send("FindRandomGame", P("name", "Late", "level", 1, "cue", "001"));
