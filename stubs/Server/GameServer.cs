@@ -30,6 +30,7 @@ public class GameServer
     double champEnd;
     int guests, enrolments;
     TcpListener listener;
+    volatile bool stopped;
 
     class Account
     {
@@ -74,6 +75,7 @@ public class GameServer
 
     public void Stop()
     {
+        stopped = true;
         listener?.Stop();
         lock (gate) foreach (Session s in sessions) s.Tcp.Close();
     }
@@ -95,6 +97,7 @@ public class GameServer
         }
         catch (SocketException) { }
         catch (ObjectDisposedException) { }
+        catch (Exception) when (stopped) { } // stopped before this thread began to listen
     }
 
     void Serve(Session s)
