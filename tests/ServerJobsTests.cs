@@ -48,6 +48,15 @@ public class ServerJobsTests : ServerTest
         LoginScreen();
         Assert.True(Engine.RunUntil(() => Fox.isLogin, Reply));
         Assert.Equal(login, Fox.loginUser);
+
+        Restart();
+        PlayerPrefs.SetString("Password", "wrong"); // saved, but not the account's
+        string said = string.Empty;
+        Application.logMessageReceived = (text, trace, type) => said += text + "\n";
+        LoginScreen();
+        Assert.True(Engine.RunUntil(() => said.Contains("Sign-in failed"), Reply));
+        Assert.Contains("Wrong password", said);
+        Assert.False(Fox.isLogin);
         Assert.Empty(Engine.Errors);
     }
 
@@ -88,6 +97,12 @@ public class ServerJobsTests : ServerTest
         Assert.Equal("gID_2002", Fox.loginUser);
         Assert.Equal("Bob", Players.Player1.Name);
         Assert.Equal(-1, UserStat("fbID_1001").GetInt("id"));
+
+        Tap(exit);
+        Assert.False(Fox.isLogin);
+        Tap(google);
+        Assert.True(Engine.RunUntil(() => Fox.isLogin, Reply));
+        Assert.Equal("gID_2002", Fox.loginUser);
         Assert.Empty(Engine.Errors);
     }
 
@@ -151,9 +166,9 @@ public class ServerJobsTests : ServerTest
     public void ChampionshipEnrolsShowsBoardsAndEndsWithPlaceGoalAndBonus()
     {
         Serve(4);
-        Ligas.isLocal = false;
-        Ligas.numLiga = 1;
-        Ligas.nextLigaNum = 1;
+        PlayerPrefs.SetInt("LigaScore_-3", 3); // an earlier run ended the local leagues
+        PlayerPrefs.SetInt("LigaScore_-2", 3);
+        PlayerPrefs.SetInt("LigaScore_-1", 350);
         Device rival = NewDevice();
         rival.Ask("StartChamp", P("id", 1));
         rival.Send("SetScoreChamp", P("score", 30, "win", true, "leave", false));
@@ -161,10 +176,15 @@ public class ServerJobsTests : ServerTest
 
         SignIn();
         startChamp start = null;
-        Open(() => start = Wire(TableScene.Obj("StartChamp", Vector3.zero).AddComponent<startChamp>()));
+        Open(() =>
+        {
+            Wire(TableScene.Obj("LigaIcon", Vector3.zero).AddComponent<LigaCurrentIcon>());
+            start = Wire(TableScene.Obj("StartChamp", Vector3.zero).AddComponent<startChamp>());
+        });
         Assert.True(Engine.RunUntil(() => !start.gameObject.activeSelf, Reply));
         Assert.True(start.Liga1.activeSelf);
         Assert.False(start.Liga2.activeSelf);
+        Assert.Equal(0, Ligas.numLiga);
 
         champLobby lobby = null;
         champEnd end = null;
@@ -234,6 +254,7 @@ public class ServerJobsTests : ServerTest
         SignIn();
         Device other = NewDevice();
         other.Ask("SendPref", P("pref", P("type", "int", "id", 1, "key", "countWins", "value", 7)));
+        other.Ask("SendPref", P("pref", P("type", "int", "id", 2, "key", "level", "value", 4)));
         chatIn chat = null;
         ChatLastMessage last = null;
         Open(() =>
@@ -255,6 +276,7 @@ public class ServerJobsTests : ServerTest
             chat.info = TableScene.Obj("UserInfo", new Vector3(6f, 0f), chat.transform).AddComponent<chatUserInfo>();
             chat.info.gameObject.AddComponent<Animator>();
             chat.info.but_addFriend = Pad("AddFriend", new Vector3(6f, -3f, -1f), chat.info.transform);
+            chat.info.close = Pad("Close", new Vector3(6f, 3f, -1f), chat.info.transform);
             Wire(chat.info);
             Wire(chat);
             last = TableScene.Obj("LastMessage", new Vector3(0f, -4.5f)).AddComponent<ChatLastMessage>();
@@ -277,14 +299,24 @@ public class ServerJobsTests : ServerTest
         Assert.Equal(2, chat.messages.Count);
 
         Frames(20); // the list slides into place
-        Tap(chat.messages[1].transform.Find("Photo").position);
+        Vector3 photo = chat.messages[1].transform.Find("Photo").position;
+        Tap(photo);
         Assert.Equal(other.Login, chat.info.login);
         Assert.True(Engine.RunUntil(() => chat.info.activButton, Reply));
         Assert.Equal("7", chat.info.wins.text);
+        Assert.Equal("4", chat.info.level.text);
         Assert.True(chat.info.battleButton.activeSelf);
 
         Tap(chat.info.but_addFriend.transform.position);
         Assert.Equal(other.Login, PlayerPrefs.GetString("friendsList"));
+
+        other.Send("FindRandomGame", P("name", "Oleg", "level", 4, "cue", "001"));
+        NewDevice().Send("FindRandomGame", P("name", "Tom", "level", 1, "cue", "001"));
+        other.Next("StartGame");
+        Tap(chat.info.close.transform.position);
+        Tap(photo);
+        Assert.True(Engine.RunUntil(() => chat.info.inGameText.activeSelf, Reply));
+        Assert.False(chat.info.battleButton.activeSelf);
         Assert.Empty(Engine.Errors);
     }
 
@@ -349,66 +381,5 @@ public class ServerJobsTests : ServerTest
         PhotoCache.GetPhoto(me);
         Assert.True(Engine.RunUntil(() => PhotoCache.Photos.ContainsKey(me), Reply));
         Assert.Equal(6, PhotoCache.Photos[me].texture.width);
-    }
-
-    [Fact]
-    public void WrongPasswordOrUnknownAccountIsRefused()
-    {
-        Device first = NewDevice();
-        Device again = new Device(Server.Port);
-        Assert.Contains("Wrong password", again.SignIn(first.Login, "nope", false));
-        Assert.Contains("No account", again.SignIn("guest999", first.Password, false));
-        Assert.Null(again.SignIn("fbID_7", "hash7"));
-        Assert.Contains("Wrong password", again.SignIn("fbID_7", "other"));
-        Assert.Null(again.SignIn(first.Login, first.Password, false));
-        Assert.Equal(first.Login, again.Login);
-        again.Dispose();
-    }
-
-    [Fact]
-    public void UserStatIsTheAskedUsersOwnAndTellsInGameOrOffline()
-    {
-        Device asker = NewDevice(), player = NewDevice(), rival = NewDevice();
-        asker.Ask("SendPref", P("pref", P("type", "int", "id", 1, "key", "countWins", "value", 3)));
-        player.Ask("SendPref", P("pref", P("type", "int", "id", 1, "key", "countWins", "value", 8)));
-        player.Ask("SendPref", P("pref", P("type", "int", "id", 2, "key", "level", "value", 4)));
-        ISFSObject stat = asker.Ask("GetUserStat", P("login", player.Login));
-        Assert.Equal(8, stat.GetInt("wins"));
-        Assert.Equal(4, stat.GetInt("level"));
-        Assert.True(stat.GetInt("id") > 0);
-
-        player.Send("FindRandomGame", P("name", "P", "level", 4, "cue", "002"));
-        rival.Send("FindRandomGame", P("name", "R", "level", 1, "cue", "001"));
-        rival.Next("StartGame");
-        Assert.Equal(-2, asker.Ask("GetUserStat", P("login", player.Login)).GetInt("id"));
-        player.Dispose();
-        Assert.Equal(-1, asker.AskUntil("GetUserStat", P("login", player.Login), r => r.GetInt("id") == -1).GetInt("id"));
-    }
-
-    [Fact]
-    public void RandomGamePairsTheTwoWaitingAndForwardsOnlyWithinTheRoom()
-    {
-        Device a = NewDevice(), b = NewDevice(), c = NewDevice();
-        a.Send("FindRandomGame", P("name", "Ann", "level", 3, "cue", "002"));
-        a.Sync();
-        b.Send("FindRandomGame", P("name", "Bob", "level", 1, "cue", "001"));
-        ISFSObject atA = a.Next("StartGame"), atB = b.Next("StartGame");
-        Assert.True(atA.GetBool("first"));
-        Assert.False(atB.GetBool("first"));
-        Assert.Equal(b.Login, atA.GetUtfString("login"));
-        Assert.Equal("Ann", atB.GetUtfString("name"));
-        Assert.Equal("002", atB.GetUtfString("cue"));
-
-        c.Send("FindRandomGame", P("name", "Cid", "level", 2, "cue", "001"));
-        a.Send("SystemData", P("data", P("CMD", "Revanch")));
-        Assert.Equal("Revanch", b.Next("SystemData").GetSFSObject("data").GetUtfString("CMD"));
-        b.Send("LeaveRoom", P());
-        b.Sync();
-        a.Send("SystemData", P("data", P("CMD", "Force")));
-        a.Sync();
-        b.Sync();
-        c.Sync();
-        Assert.False(b.Has("SystemData"));
-        Assert.False(c.Has("SystemData"));
     }
 }

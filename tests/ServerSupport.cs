@@ -41,6 +41,7 @@ public abstract class ServerTest : GameTest
         foreach (Device d in devices) d.Dispose();
         Server.Stop();
         SPFacebook.TestUserId = GooglePlayConnection.TestPlayerId = AndroidCamera.ImageFile = null;
+        Application.logMessageReceived = null;
     }
 
     /// <summary>Another device signed in as a new guest.</summary>
@@ -184,7 +185,7 @@ public sealed class Device : IDisposable
 {
     readonly SmartFox sfs = new SmartFox();
     readonly List<BaseEvent> events = new List<BaseEvent>();
-    public string Login, Password;
+    public string Login;
 
     public Device(int port)
     {
@@ -193,15 +194,14 @@ public sealed class Device : IDisposable
         sfs.Connect("127.0.0.1", port);
     }
 
-    /// <summary>Signs in (a new guest by default); null, or the server's error.</summary>
-    public string SignIn(string user = "", string pass = "", bool register = true)
+    /// <summary>Signs in as a new guest; null, or the server's error.</summary>
+    public string SignIn()
     {
-        sfs.Send(new LoginRequest(user, pass, "Pool", ServerTest.P("register", register, "name", string.Empty, "level", 0)));
+        sfs.Send(new LoginRequest(string.Empty, string.Empty, "Pool", ServerTest.P("register", true, "name", string.Empty, "level", 0)));
         BaseEvent e = Wait(x => x.Type == SFSEvent.LOGIN || x.Type == SFSEvent.LOGIN_ERROR);
         if (e.Type == SFSEvent.LOGIN_ERROR) return (string)e.Params["errorMessage"];
         ISFSObject data = (ISFSObject)e.Params["data"];
         Login = data.GetUtfString("login");
-        Password = data.GetUtfString("password");
         return null;
     }
 

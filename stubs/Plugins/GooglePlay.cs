@@ -1,6 +1,7 @@
 // Stand-in for the Google Play sign-in plug-in (a sign-in service): Connect signs in one local test
 // player whose id, name and photo URL are settings (GOOGLEPLAY_PLAYER_ID, GOOGLEPLAY_PLAYER_NAME,
-// GOOGLEPLAY_PLAYER_PHOTO) and fails when no id is set; Disconnect ends it.
+// GOOGLEPLAY_PLAYER_PHOTO) and fails when no id is set; Disconnect ends the connection and keeps
+// the player it loaded.
 using System;
 using UnityEngine;
 
@@ -35,9 +36,9 @@ public class GooglePlayConnection
         ActionConnectionResultReceived(new GooglePlayConnectionResult { code = ok ? GP_ConnectionResultCode.SUCCESS : GP_ConnectionResultCode.SIGN_IN_REQUIRED });
     }
 
+    /// <summary>Ends the connection; the manager keeps the signed-in player it loaded.</summary>
     public void Disconnect()
     {
-        SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player = null;
     }
 }
 
