@@ -35,7 +35,12 @@ public static class Program
         TableScene.Register();
         bool online = type == session.eTypeGame.online;
         if (online && !SignIn()) return 1;
+        // The game starts at its menu, from which the table is opened.
+        if (!online) { Engine.LoadScene("Menu"); Engine.Step(); }
 
+        // As the league lobby does before a league table: the leagues are loaded, and the current
+        // one is played.
+        if (type == session.eTypeGame.liga) Ligas.Instance.Init();
         session.Create(0, type, !online);
         Engine.LoadScene(TableScene.Name);
         Autoplay player = new Autoplay();

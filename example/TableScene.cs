@@ -135,6 +135,7 @@ public static class TableScene
             CircleCollider2D hole = pocket.AddComponent<CircleCollider2D>();
             hole.radius = p.x == 0f ? 0.3f : 0.35f;
             hole.isTrigger = true;
+            pocket.AddComponent<PocketHold>().bottom = p * 2f;
             GameObject mark = Obj("PocketAI", p, null, "luzaAI");
             mark.layer = 2;
             CircleCollider2D m = mark.AddComponent<CircleCollider2D>();
@@ -202,8 +203,9 @@ public static class TableScene
         cues.cue_kick = cues.cue;
         cues.cue1 = cues.cue2 = Blank;
 
+        // The notice's one-second clip ends with an event that lets the next notice show.
         GameObject info = Obj("InfoInGame", new Vector3(0, 0, -2f));
-        Animated(info);
+        Animated(info).clips.Add(new AnimationClip { trigger = "show", events = { new AnimationEvent { time = 1f, functionName = "RemoveMessage" } } });
         info.AddComponent<InfoInGame>().textInfo = Text("Text", new Vector3(0, 0, -2f), info.transform);
 
         BuildEndLevel();
@@ -225,10 +227,12 @@ public static class TableScene
         bitok.cue = Spr("Cue", new Vector3(-4.5f, 0, -1f)).gameObject;
         bitok.boardA = new Vector2(-6f, 3f);
         bitok.boardB = new Vector2(6f, -3f);
-        bitok.boardHandA = new Vector2(-5.75f, 2.75f);
-        bitok.boardHandB = new Vector2(5.75f, -2.75f);
-        bitok.homeA = new Vector2(-5.75f, 2.75f);
-        bitok.homeB = new Vector2(-3f, -2.75f);
+        // Where a ball is put by hand or put back: clear of every pocket's reach (a ball within 0.6
+        // of a corner pocket's centre, 0.55 of a side pocket's, is in it).
+        bitok.boardHandA = new Vector2(-5.55f, 2.65f);
+        bitok.boardHandB = new Vector2(5.55f, -2.65f);
+        bitok.homeA = new Vector2(-5.55f, 2.65f);
+        bitok.homeB = new Vector2(-3f, -2.65f);
         bitok.debugInfo = Text("DebugInfo", new Vector3(0, -4.5f, -1f));
         bitok.hand = Spr("Hand", cueBall.transform.position + new Vector3(0, 0, -1f)).gameObject;
         GameObject circle = Obj("HandCircle", bitok.hand.transform.position, bitok.hand.transform);
@@ -325,6 +329,8 @@ public static class TableScene
         end.oldExpBar = Obj("OldExp", new Vector3(0, -1f, -3f), c).transform;
         end.newExpBar = Obj("NewExp", new Vector3(0, -1f, -3f), c).transform;
         end.addExpText = Text("AddExp", new Vector3(0, -1.5f, -3f), c);
+        // The screen's clip plays as it opens and then starts the experience bar.
+        Animated(end.contetnt).clips.Add(new AnimationClip { events = { new AnimationEvent { time = 1f, target = end, field = "isExpAnim", value = true } } });
         Btn("Revanch", new Vector3(-1.5f, -2.5f, -3f), new Vector2(2f, 0.8f), c).gameObject.AddComponent<Revanch>();
         end.contetnt.SetActive(false);
 
@@ -439,5 +445,20 @@ public static class TableScene
             m.lockObj.SetActive(false);
             m.contenrRenderer = m.GetComponent<SpriteRenderer>();
         }
+    }
+}
+
+/// <summary>A pocket holds a ball that enters it: one the game does not take (the opponent's shot
+/// replayed here, whose pots the opponent reports) drops to the pocket's bottom, out of play.</summary>
+public class PocketHold : MonoBehaviour
+{
+    public Vector3 bottom;
+
+    void OnTriggerEnter2D(Collider2D other)
+    {
+        Ball ball = other.GetComponent<Ball>();
+        if (ball == null || ball.IsInStok) return;
+        ball.transform.position = bottom;
+        ball.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
     }
 }

@@ -446,9 +446,9 @@ public class AI :MonoBehaviour
 	void Update()
 	{
 		timeC = Time.time;
-		// The AI runs only on Player2's turn in an ai game, when no kick is pending and
+		// The AI runs only on Player2's turn in an ai game under way, when no kick is pending and
 		// mt.IsMotion is false.
-		if (Players.CurrentPlayer == Players.Player2 && !mt.IsKicked && !mt.IsMotion && session.typeGame == session.eTypeGame.ai)
+		if (Players.CurrentPlayer == Players.Player2 && !mt.IsKicked && !mt.IsMotion && session.typeGame == session.eTypeGame.ai && session.Instance.state == session.eState.startGame)
 		{
 			if (!isBrain)
 			{

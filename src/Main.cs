@@ -286,6 +286,9 @@ public class Main : MonoBehaviour {
             SolidLotok.ResetState();
             StripLotok.ResetState();
 
+            // The first turn's clock starts anew.
+            SetTimeToTurn();
+
             revans = 0;
         }
 
@@ -317,6 +320,12 @@ public class Main : MonoBehaviour {
                 cball.velocity = Vector2.zero;
 
             Ball ball = cball.GetComponent<Ball>();
+
+            // A ball that dropped into a pocket has moved, even if it did so before any frame
+            // saw it roll; it never keeps the turn open.
+            if (ball.IsOnLuza) {
+                mt.IsMotion = true;
+            }
 
             
 

@@ -95,6 +95,11 @@ public class TableTests : GameTest
         Shoot(new Vector3(-4f, 2.5f));
         WaitShot();
         Assert.Same(Players.Player2, Players.CurrentPlayer);
+        // The miss gives more than one notice: each shows for two seconds, then the next.
+        Animator notices = InfoInGame.instance.GetComponent<Animator>();
+        Assert.Single(notices.triggers);
+        Frames(105);
+        Assert.Equal(2, notices.triggers.Count);
         Frames(2);
         Assert.True(Main.instance.kickPanel.activeSelf);
 
@@ -134,6 +139,8 @@ public class TableTests : GameTest
         Near(new Vector2(-5f, 1f), Cue.transform.position);
         Input.SetMouse(Screen(new Vector3(0f, 1f)), true); Engine.Step();
         Near(new Vector2(-5f, 1f), Cue.transform.position);
+        Input.SetMouse(Screen(new Vector3(-5.7f, 2.7f)), true); Engine.Step();
+        Near(new Vector2(-5f, 1f), Cue.transform.position);
         No(5).transform.position = new Vector3(-4f, -1f);
         Input.SetMouse(Screen(new Vector3(-4.1f, -1f)), true); Engine.Step();
         Near(new Vector2(-5f, 1f), Cue.transform.position);
@@ -146,9 +153,9 @@ public class TableTests : GameTest
     public void PocketedCueBallComesBackOnTheTable()
     {
         LoadTable(session.eTypeGame.ai);
-        Rig(7, 7, (0, 5f, 2.2f), (1, -2f, -2f));
+        Rig(7, 7, (0, 5.5f, 2.6f), (1, -2f, -2f));
         Frames(3);
-        Shoot(new Vector3(5.9f, 2.9f), 2f);
+        Shoot(new Vector3(5.9f, 2.9f));
         WaitShot();
         Assert.True(Rules.instance.isHandBall);
         Assert.False(Cue.GetComponent<Ball>().IsInStok);
@@ -196,14 +203,17 @@ public class TableTests : GameTest
     }
 
     [Fact]
-    public void RematchResetsTheTableAndLeavingCountsAsLoss()
+    public void RematchStartsAPlayableGameAndLeavingCountsAsLoss()
     {
+        UnityEngine.Random.InitState(5);
         LoadTable(session.eTypeGame.ai);
         Rig(0, 7, (0, 3f, 0f), (8, 4.5f, 1.5f));
         Frames(3);
         Shoot(No(8).transform.position);
         WaitShot();
         Assert.True(EndLevel.instance.contetnt.activeSelf);
+        int turn = (int)(Players.Player1.TimeToTurn / Engine.FrameTime);
+        Frames(turn); // a while on the end screen
 
         Tap(Object.FindObjectOfType<Revanch>());
         Assert.False(EndLevel.instance.contetnt.activeSelf);
@@ -211,6 +221,18 @@ public class TableTests : GameTest
         Assert.False(Rules.instance.isWinPlayer1);
         Assert.Equal((Vector3)TableScene.Rack[8], No(8).transform.position);
         Assert.False(No(8).IsInStok);
+        Frames(turn / 2);
+        Assert.Same(Players.Player1, Players.CurrentPlayer);
+
+        // The player's time runs out and the computer, left with the 8, wins; it shoots no more
+        // until the rematch, and then breaks.
+        Rig(7, 0, (0, 3f, 0f), (8, 4.5f, 1.5f));
+        Assert.True(Engine.RunUntil(() => Rules.instance.isWinPlayer2, 3 * turn));
+        Frames(turn);
+        Assert.False(mt.IsKicked);
+        Tap(Object.FindObjectOfType<Revanch>());
+        Assert.True(Engine.RunUntil(() => mt.IsKicked, turn));
+        WaitShot();
 
         Tap(Object.FindObjectOfType<LeaveGame>());
         Assert.True(EndLevel.instance.winText2.activeSelf);
@@ -229,8 +251,7 @@ public class TableTests : GameTest
         WaitShot();
         EndLevel end = EndLevel.instance;
         Assert.Equal("+10", end.addExpText.text);
-        end.isExpAnim = true;
-        Frames(40);
+        Frames(100);
         Assert.Equal("2", end.curLevelText.text);
         Assert.Equal(0, end.addedExp);
         Assert.Equal(Stats.GetLevelExpFromTotalExp(150), end.nextExpFromEndLevel);

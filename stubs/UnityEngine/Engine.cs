@@ -117,7 +117,7 @@ namespace UnityEngine
             PlayerPrefs.Flush();
         }
 
-        static IEnumerable<Component> Live() => comps.Where(c => c.live && !c.destroyed && c is MonoBehaviour)
+        static IEnumerable<Component> Live() => comps.Where(c => c.live && !c.destroyed && (c is MonoBehaviour || c is Animator))
             .OrderBy(c => ExecutionOrder.TryGetValue(c.GetType(), out int order) ? order : 0).ToArray();
 
         /// <summary>A script whose object was destroyed before its first frame never starts.</summary>

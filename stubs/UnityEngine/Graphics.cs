@@ -45,12 +45,67 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    /// <summary>Records the triggers it is given, in order.</summary>
+    /// <summary>Records the triggers it is given, in order, and plays the clips the scene declares:
+    /// nothing moves, but what a clip does at its times is done, its length stretched by 1 / speed.</summary>
     public class Animator : Behaviour
     {
         public float speed = 1f;
         public List<string> triggers = new List<string>();
-        public void SetTrigger(string name) => triggers.Add(name);
+        public List<AnimationClip> clips = new List<AnimationClip>();
+        AnimationClip playing;
+        float clipTime;
+        int next;
+
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+            Play(clips.Find(c => c.trigger == name));
+        }
+
+        void OnEnable() => Play(clips.Find(c => c.trigger == null));
+
+        void Play(AnimationClip clip)
+        {
+            if (clip == null) return;
+            playing = clip;
+            clipTime = 0f;
+            next = 0;
+        }
+
+        void Update()
+        {
+            if (playing == null) return;
+            AnimationClip clip = playing;
+            clipTime += Time.deltaTime * speed;
+            while (playing == clip && next < clip.events.Count && clip.events[next].time <= clipTime) clip.events[next++].Fire(gameObject);
+            if (playing == clip && clipTime >= clip.length) playing = null;
+        }
+    }
+
+    /// <summary>A clip: started by its trigger, or when its object becomes active if it has none.</summary>
+    public class AnimationClip : Object
+    {
+        public float length = 1f;
+        public string trigger;
+        /// <summary>In order of time.</summary>
+        public List<AnimationEvent> events = new List<AnimationEvent>();
+    }
+
+    /// <summary>What a clip does at its time: calls a method on the Animator's object (an animation
+    /// event), or sets a field of a component (a curve).</summary>
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public Component target;
+        public string field;
+        public object value;
+
+        internal void Fire(GameObject go)
+        {
+            if (functionName != null) go.SendMessage(functionName);
+            else target.GetType().GetField(field).SetValue(target, value);
+        }
     }
 
     public class AudioClip : Object
