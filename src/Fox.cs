@@ -88,6 +88,8 @@ public class Fox : MonoBehaviour {
     /// Listens to the sign-in scripts of the new scene and signs in again with the saved provider.
     /// </summary>
     void OnSceneLoaded(Scene scene, LoadSceneMode mode) {
+        // A new scene means the table was left: its room, or the wait for one, is left with it.
+        LeaveRoom();
         string auto = Prefs.GetString("autologin");
         foreach (AdapterLogin adapter in FindObjectsOfType<AdapterLogin>()) {
             adapter.OnRegistered -= Registration;

@@ -1,3 +1,4 @@
+using System.Collections;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 
@@ -46,7 +47,7 @@ public static class Net {
                 break;
 
             case "Rules":
-                ApplyRules(data);
+                Main.instance.StartCoroutine(ApplyRulesAfterReplay(data));
                 break;
         }
     }
@@ -83,6 +84,19 @@ public static class Net {
     }
 
     /// <summary>
+    /// The result takes effect once this table's replay of the shot has stopped, as the shooter's
+    /// turn ends in Main: a replayed kick moves the balls from the next frame, and Main clears
+    /// mt.IsMotion when they stop.
+    /// </summary>
+    static IEnumerator ApplyRulesAfterReplay(ISFSObject data) {
+        yield return null;
+        while (mt.IsMotion) {
+            yield return null;
+        }
+        ApplyRules(data);
+    }
+
+    /// <summary>
     /// The opponent's refereeing of its own shot. Its Player1 is our Player2, so the groups, the
     /// trays and the win flags are swapped; then the turn ends as Main.NextMove ends one.
     /// </summary>
@@ -104,6 +118,10 @@ public static class Net {
         rules.isStrip = data.GetBool("isSolid");
         rules.isFirstMove = data.GetBool("isFirstMove");
         rules.isOpenTable = data.GetBool("isOpenTable");
+        // The shooter's analysis ends ball in hand at home when it opens the table.
+        if (rules.isOpenTable) {
+            rules.isHomeBall = false;
+        }
         rules.isFoul = rules.foul8Ball || rules.foulCollisionBall || rules.foulCollisionBoard || rules.foulNoCollision ||
             rules.foulOpeninBoard || rules.foulWhiteBall || rules.foulWrongBall || rules.foulNoBallInLuza;
 

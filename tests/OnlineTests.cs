@@ -106,15 +106,25 @@ public class OnlineTests : ServerTest
         Frames(5);
         Assert.True(Main.instance.bitok.transform.position.x > cue.x + 0.3f);
 
+        // The peer's result comes while the replay still rolls; it takes effect when the table stops.
         Tell(P("CMD", "BallInLiza", "num", 9, "type", "Strip"));
         Tell(Refereed(noCollision: false, solid: true, setup: true));
+        peer.Sync();
         Assert.True(Engine.RunUntil(() => Players.CurrentPlayer == Players.Player1, Reply));
+        Assert.False(Main.instance.IsMoving);
         Assert.True(No(9).IsInStok);
         Assert.Equal(6, Rules.instance.countStripBalls);
         Assert.Contains(9, Main.instance.StripLotok.numInGoal);
         Assert.True(Rules.instance.isStrip && !Rules.instance.isSolid);
         Assert.Equal(Lotok.eSide.left, Main.instance.StripLotok.Side);
+        Assert.False(Rules.instance.isHomeBall);
         Assert.False(mt.IsKicked);
+
+        Frames(2);
+        Tap(new Vector3(0f, 2.5f));
+        Press(new Vector3(-8f, 2.5f));
+        Release(new Vector3(-8f, -1f));
+        Assert.True(Got("Force").GetFloat("y") > 0);
         Assert.Empty(Engine.Errors);
     }
 
@@ -142,6 +152,19 @@ public class OnlineTests : ServerTest
         Tap(Object.FindObjectOfType<LeaveGame>());
         ISFSObject left = Got("Rules");
         Assert.True(left.GetBool("isWinPlayer2") && !left.GetBool("isWinPlayer1"));
+
+        // The next game is a local one: it sends nothing to the room.
+        Frames(1);
+        session.Create(0, session.eTypeGame.twoplayers, true);
+        Engine.LoadScene(TableScene.Name);
+        Frames(2);
+        Tap(new Vector3(-4f, 2.5f));
+        Press(new Vector3(-8f, 2.5f));
+        Release(new Vector3(-8f, -1f));
+        Assert.True(Engine.RunUntil(() => !mt.IsKicked, 5000));
+        RoundTrip();
+        peer.Sync();
+        Assert.False(peer.Has("SystemData"));
     }
 
     [Fact]
