@@ -427,6 +427,10 @@ public class AI :MonoBehaviour
 			angleAccuracy = 10;
 		}
 	}
+	void OnDestroy()
+	{
+		Players.OnSetPlayer -= OnSetPlayer;
+	}
 	void OnSetPlayer(Player player)
 	{
 		// Clearing both flags lets the next AI turn start a fresh search.

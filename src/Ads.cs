@@ -29,6 +29,13 @@ public class Ads : MonoBehaviour
         Chartboost.didCloseInterstitial += OnNotDisplay;
     }
 
+    void OnDestroy()
+    {
+        Chartboost.didDisplayInterstitial -= OnDisplay;
+        Chartboost.didDismissInterstitial -= OnNotDisplay;
+        Chartboost.didCloseInterstitial -= OnNotDisplay;
+    }
+
     void OnNotDisplay(CBLocation x)
     {
         mt.UnRegisterLayer(1000);

@@ -179,10 +179,10 @@ public class Bid : MonoBehaviour {
     {
         if (cursorPos1 < lineBids.Length - 1)
         {
-            // The cursor can only climb to an unlocked line.
+            // The cursor can only climb to an unlocked line whose stake the player's coins cover.
             if (acces.Length - 1 >= cursorPos1 + 1)
                 if (acces[cursorPos1+1])
-                    if (scoreBids[cursorPos1] <= Stats.Coins)
+                    if (scoreBids[cursorPos1 + 1] <= Stats.Coins)
                     {
                         cursorPos1++;
                         timeToShiftCurcor1 = Time.time + 0.2f;

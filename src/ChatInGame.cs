@@ -37,7 +37,8 @@ public class ChatInGame : MonoBehaviour {
             isMute = false;
             muteSpr.sprite = chatOnSprite;
         }
-        // Initial label; Open and Hide later replace it with the localized "Close" text.
+        // Initial label of the closed chat; Open shows the localized "Close" text and Hide puts
+        // this one back.
         borderCloseText.text = "ОТКРЫТЬ";
 
         muteBtn.OnPushButton += Mute;
@@ -77,6 +78,7 @@ public class ChatInGame : MonoBehaviour {
     void Open()
     {
         isOpen = true;
+        CancelInvoke("HideContent");
         anim.SetTrigger("Open");
         borderCloseText.text = loc.get("Close").ToUpper();
         content.SetActive(true);
@@ -88,7 +90,7 @@ public class ChatInGame : MonoBehaviour {
     {
         isOpen = false;
         anim.SetTrigger("Close");
-        borderCloseText.text = loc.get("Close").ToUpper();
+        borderCloseText.text = "ОТКРЫТЬ";
         // Content is disabled after 0.2 s so the close animation can play; HideContent is called
         // by name.
         Invoke("HideContent", 0.2f);

@@ -137,18 +137,18 @@ public class CueUpdate : MonoBehaviour
     {
         // The index is not checked against max here; button disabling in SetParameters is what
         // keeps taps within range.
-        if (cueCard != null && Stats.Coins >= accuracyCost[cueCard.accuracy + 1])
+        if (cueCard != null && Stats.Coins >= accuracyCost[cueCard.accuracy + 1] && !CueTimer.Instance.IsRunTimer())
         {
             Stats.Coins -= accuracyCost[cueCard.accuracy + 1];
-            // Coins are taken now while the stat rises only when the timer ends, so a new start
-            // overwrites the single tracked upgrade.
+            // Coins are taken now while the stat rises only when the timer ends; one upgrade is
+            // tracked at a time, so none starts while another runs.
             CueTimer.Instance.SetTimer(cueCard.nameItem, CueTimer.eType.accuracy, secondsUpgradeAccuracy[cueCard.accuracy+1]);
         }
     }
 
     public void UpgradeMass(Button btn)
     {
-        if (cueCard != null && Stats.Coins >= massCost[cueCard.mass + 1])
+        if (cueCard != null && Stats.Coins >= massCost[cueCard.mass + 1] && !CueTimer.Instance.IsRunTimer())
         {
             Stats.Coins -= massCost[cueCard.mass + 1];
             CueTimer.Instance.SetTimer(cueCard.nameItem, CueTimer.eType.mass, secondsUpgradeMass[cueCard.mass+1]);
@@ -157,7 +157,7 @@ public class CueUpdate : MonoBehaviour
 
     public void UpgradeTime(Button btn)
     {
-        if (cueCard != null && Stats.Coins >= timeCost[cueCard.time + 1])
+        if (cueCard != null && Stats.Coins >= timeCost[cueCard.time + 1] && !CueTimer.Instance.IsRunTimer())
         {
             Stats.Coins -= timeCost[cueCard.time + 1];
             CueTimer.Instance.SetTimer(cueCard.nameItem, CueTimer.eType.time, secondsUpgradeTime[cueCard.time+1]);
@@ -186,8 +186,8 @@ public class CueUpdate : MonoBehaviour
         if (content.activeSelf)
             if (cueCard != null)
             {
-                // This checks the timer for this card's id, but the seconds shown come from the
-                // last stored upgrade id.
+                // This checks the timer for this card's id; the seconds shown come from the stored
+                // upgrade id, which is this card's, since one upgrade runs at a time.
                 if (CueTimer.Instance.IsRunTimer(cueCard.nameItem))
                 {
                     upgradesContent.SetActive(false);

@@ -103,7 +103,7 @@ public class FacebookLogin : AdapterLogin {
 
         isReady = true;
 
-        if (www.isDone) {
+        if (string.IsNullOrEmpty(www.error)) {
             info.photo = new byte[0];
             if (www.texture.EncodeToPNG().Length > 2) {
                 info.photo = Tools.TextureToSquare(www.texture.EncodeToPNG(), 128).EncodeToPNG();

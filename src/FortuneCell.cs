@@ -27,7 +27,7 @@ public class FortuneCell : MonoBehaviour
             countText.text = Count.ToString("# ### ##0").Trim();
         }
 
-        if (Type == eType.smile)
+        if (Type == eType.smile && countText != null)
         {
             // Smiles show only an icon, so the amount text is cleared.
             countText.text = string.Empty;

@@ -52,7 +52,7 @@ public class SoundCache: MonoBehaviour
 			}
 			audio.Play();
 			// Each sound gets its own object, destroyed 0.2 s after the clip ends.
-			Destroy(audio.gameObject,lenght+0.2f);
+			Destroy(audio.gameObject,lenght/audio.pitch+0.2f);
 		}
 	}
 	void Awake()

@@ -178,6 +178,7 @@ public class champEnd : MonoBehaviour {
 
     void SetBonus(int pos, int jackpot, int score, int id, bool isNewLiga)
     {
+            isBonus = false;
        
             if (pos == 1)
             {
@@ -187,6 +188,7 @@ public class champEnd : MonoBehaviour {
             if (pos == 2)
             {
                 isBonus = true;
+                Stats.countWin2++;
             }
             if (pos == 3)
             {

@@ -31,6 +31,8 @@ public class champLobby : MonoBehaviour {
     public float lockW;
     float offsetYAll;
     public float lockWAll;
+    float offsetYTop100;
+    public float lockWTop100;
     public TextMesh Days, Hours, Minutes, Seconds;
     int secondsTic;
     public int jackpot = 0;
@@ -166,15 +168,15 @@ public class champLobby : MonoBehaviour {
             {
                 b.isDisable = false;
             }
-            System.TimeSpan t = System.TimeSpan.FromSeconds(Stats.SecondTimeToEndChamp - secondsTic);
+            System.TimeSpan t = System.TimeSpan.FromSeconds(System.Math.Max(0, Stats.SecondTimeToEndChamp - secondsTic));
             double days = System.Math.Floor(t.TotalDays);
             Days.text = days.ToString();
-            // Hours are what remains after whole days, e.g. 100000 s gives 1 day and 13889 s,
-            // shown as "04" (3.86 rounded by the "00" format).
-            Hours.text = System.TimeSpan.FromSeconds(t.TotalSeconds - days * 86400).TotalHours.ToString("00");
+            // Hours are the whole hours that remain after whole days, e.g. 100000 s gives 1 day and
+            // 13889 s, shown as "03".
+            Hours.text = System.Math.Floor(System.TimeSpan.FromSeconds(t.TotalSeconds - days * 86400).TotalHours).ToString("00");
             // Minutes are what remains after whole days and whole hours, e.g. 13889 s less 3 hours
             // is 3089 s, shown as "51".
-            Minutes.text = System.TimeSpan.FromSeconds(t.TotalSeconds - days * 86400 - System.Math.Floor(System.TimeSpan.FromSeconds(t.TotalSeconds - days * 86400).TotalHours) * 3600).TotalMinutes.ToString("00");
+            Minutes.text = System.Math.Floor(System.TimeSpan.FromSeconds(t.TotalSeconds - days * 86400 - System.Math.Floor(System.TimeSpan.FromSeconds(t.TotalSeconds - days * 86400).TotalHours) * 3600).TotalMinutes).ToString("00");
             Seconds.text = ":";
         }
         secondsTic++;
@@ -392,7 +394,7 @@ public class champLobby : MonoBehaviour {
                 user.oldPos = user.transform.localPosition;
                 user.newPos = user.oldPos;
                 user.transform.localScale = LiderObj.transform.localScale;
-                user.offsetY = offsetY;
+                user.offsetY = offsetYAll;
                 user.maxwidth = user.width;
                 user.top10 = true;
                 if (user.login == me.GetUtfString("login"))
@@ -529,7 +531,7 @@ public class champLobby : MonoBehaviour {
                 user.oldPos = user.transform.localPosition;
                 user.newPos = user.oldPos;
                 user.transform.localScale = LiderObj.transform.localScale;
-                user.offsetY = offsetY;
+                user.offsetY = offsetYTop100;
                 user.maxwidth = user.width;
                 user.top10 = true;
                 user.userInfo = userInfo;
@@ -543,10 +545,10 @@ public class champLobby : MonoBehaviour {
         {
             if (l != null)
             {
-                l.oldPos = new Vector2(l.transform.localPosition.x, l.transform.localPosition.y - offsetYAll);
+                l.oldPos = new Vector2(l.transform.localPosition.x, l.transform.localPosition.y - offsetYTop100);
                 l.newPos = new Vector2(0, maxMY - i * l.maxwidth);
                 l.newTime = Time.time + l.TimeTrans;
-                lockWAll = i * l.maxwidth;
+                lockWTop100 = i * l.maxwidth;
 
                 if (i % 2 == 0)
                 {
@@ -619,6 +621,22 @@ public class champLobby : MonoBehaviour {
                 foreach (champLider l in listTop10Users)
                 {
                     l.offsetY = offsetYAll;
+                }
+            }
+            if (Top100List.activeSelf)
+            {
+                offsetYTop100 -= oldMp.y - mp.y;
+                if (offsetYTop100 <= 0)
+                {
+                    offsetYTop100 = 0;
+                }
+                if (offsetYTop100 >= lockWTop100)
+                {
+                    offsetYTop100 = lockWTop100;
+                }
+                foreach (champLider l in listTop100Users)
+                {
+                    l.offsetY = offsetYTop100;
                 }
             }
 

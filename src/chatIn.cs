@@ -75,9 +75,12 @@ public class chatIn : MonoBehaviour {
 			}
 		}
 
-		// SetFlag sets the filter to the device language if it has an icon, but the history
-		// already built here is left unfiltered.
+		// SetFlag sets the filter to the device language if it has an icon; the history is then
+		// rebuilt with that language only.
 		SetFlag ();
+		if (filter != string.Empty) {
+			SetLangMessages ();
+		}
 
 		chatIn.activeButton = true;
 	}

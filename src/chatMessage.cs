@@ -100,7 +100,7 @@ public class chatMessage : MonoBehaviour {
 					{
 
 						lines += "\n" + word + " ";  // If we've reached the max length, insert a linebreak.
-						curlen = 1;
+						curlen = word.Length + 1;
 
 					} else { 
 						lines += word + " ";

@@ -25,11 +25,15 @@ public class MouseEvent : MonoBehaviour {
 	public Action<Collider2D> OnMouseDown2D = delegate (Collider2D a) { return; };
 
 	void Start(){
-		if (Instance) {
-			// Reading Instance here creates or returns the shared object; this object is kept
-			// across scene loads.
+		// A placed object becomes the shared one when there is none yet; a second one is removed.
+		if (Instance_ == null) {
+			Instance_ = this;
+		}
+		if (Instance == this) {
 			DontDestroyOnLoad (this.gameObject);
-		} 
+		} else {
+			Destroy (this.gameObject);
+		}
 	}
 	void OnDestroy(){
 		if (Instance_ == this) {

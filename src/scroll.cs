@@ -74,6 +74,7 @@ public class Scroll : MonoBehaviour {
 		} 
 
 		minX = padding;
+		maxSeekX = 0;
 		if (maxX > OrthographicWidth ()) {
 			// Assumes all elements share the last one's width.
 			maxSeekX = maxX - OrthographicWidth () - OrthographicWidth () + width / 2 + padding / 2;

@@ -82,6 +82,16 @@ public class MenuJobsTests : GameTest
         Assert.InRange(CueTimer.Instance.GetSeconds(), 590, 600);
         Assert.Equal("1", panel.gemsTitle.text);
 
+        // One upgrade at a time: another cue's does not start (nor take coins) while it runs.
+        Tap(Card("001"));
+        Tap(Card("001"));
+        Frames(1);
+        Tap(panel.massUpgrade);
+        Frames(1);
+        Assert.Equal(300, Stats.Coins);
+        Assert.Null(Timer.Instance.GetTimer("idCueFromUpgrade_001"));
+        Tap(Card("002"));
+
         Restart();
         CueShop();
         Frames(30);
@@ -543,6 +553,7 @@ public class MenuJobsTests : GameTest
             Btn("Site", new Vector3(-3f, 0f), Size(2f, 1f)).gameObject.AddComponent<OpenLink>().url = "https://example.org/pool";
             Btn("Share", new Vector3(0f, 0f), Size(2f, 1f)).gameObject.AddComponent<OpenSharing>().link = "https://example.org/app";
             Btn("Stats", new Vector3(3f, 0f), Size(2f, 1f)).gameObject.AddComponent<OpenScene>().scene = "Menu";
+            Obj("MouseEvent", Vector3.zero).AddComponent<MouseEvent>(); // one placed in the scene as well
         });
         Engine.LoadScene("Settings");
         Frames(1);
@@ -561,6 +572,7 @@ public class MenuJobsTests : GameTest
         Tap(new Vector3(3f, 0f));
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         Assert.Equal(new[] { "Settings" }, Back.scenes);
+        Assert.Single(Object.FindObjectsOfType<MouseEvent>());
         Assert.Empty(Engine.Errors);
     }
 

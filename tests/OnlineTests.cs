@@ -61,6 +61,10 @@ public class OnlineTests : ServerTest
         Assert.Equal("Rival", Lobby.instance.Player2.namePlayer.text);
         Assert.Equal("Начало игры", Lobby.instance.roomStatusText.text);
 
+        Stats.Coins = 300; // the first line's stake, not the next one's: the cursor stays
+        Tap(Bid.Instance.buttonBidUp);
+        Assert.NotEqual("500", Bid.Instance.bubleText1.text);
+        Stats.Coins = 1000;
         Tap(Bid.Instance.buttonBidUp);
         Assert.Equal(1, Got("NewCursorPositionInBids").GetInt("position"));
         Tell(P("CMD", "NewCursorPositionInBids", "position", 2));

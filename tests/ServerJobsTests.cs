@@ -162,10 +162,12 @@ public class ServerJobsTests : ServerTest
 
     // ---- 23: championship ----
 
-    [Fact]
-    public void ChampionshipEnrolsShowsBoardsAndEndsWithPlaceGoalAndBonus()
+    /// <summary>
+    /// A rival with 30 points; then this device, past the local leagues, signs in and the start
+    /// screen enrols it.
+    /// </summary>
+    Device Enrolled()
     {
-        Serve(4);
         PlayerPrefs.SetInt("LigaScore_-3", 3); // an earlier run ended the local leagues
         PlayerPrefs.SetInt("LigaScore_-2", 3);
         PlayerPrefs.SetInt("LigaScore_-1", 350);
@@ -185,12 +187,31 @@ public class ServerJobsTests : ServerTest
         Assert.True(start.Liga1.activeSelf);
         Assert.False(start.Liga2.activeSelf);
         Assert.Equal(0, Ligas.numLiga);
+        return rival;
+    }
 
+    /// <summary>The championship lobby, its boards dragged within a band and its tabs pressed.</summary>
+    static champLobby Lobby(GameObject endScene)
+    {
+        champLobby lobby = TableScene.Obj("ChampLobby", Vector3.zero).AddComponent<champLobby>();
+        lobby.LiderObj = Engine.Prefab(() => Lider("Lider").gameObject);
+        lobby.endChampScene = endScene;
+        (lobby.minMX, lobby.maxMX, lobby.minMY, lobby.maxMY) = (-5f, 5f, -4f, 3f);
+        Wire(lobby);
+        lobby.Top100Tab.transform.position = new Vector3(6f, 4f);
+        lobby.Top100Tab.AddComponent<BoxCollider2D>();
+        return lobby;
+    }
+
+    [Fact]
+    public void ChampionshipEnrolsShowsBoardsAndEndsWithPlaceGoalAndBonus()
+    {
+        Serve(4);
+        Device rival = Enrolled();
         champLobby lobby = null;
         champEnd end = null;
         Open(() =>
         {
-            GameObject lider = Engine.Prefab(() => Lider("Lider").gameObject);
             end = TableScene.Obj("ChampEnd", Vector3.zero).AddComponent<champEnd>();
             end.me = Lider("Me", end.transform);
             end.users = Enumerable.Range(0, 3).Select(i => Lider("Row" + i, end.transform)).ToList();
@@ -201,10 +222,7 @@ public class ServerJobsTests : ServerTest
             end.BonusMenu = end.bonuses.gameObject;
             end.BonusMenu.SetActive(false);
             Wire(end).gameObject.SetActive(false);
-            lobby = TableScene.Obj("ChampLobby", Vector3.zero).AddComponent<champLobby>();
-            lobby.LiderObj = lider;
-            lobby.endChampScene = end.gameObject;
-            Wire(lobby);
+            lobby = Lobby(end.gameObject);
         });
         Assert.True(Engine.RunUntil(() => lobby.Liders.GetComponentsInChildren<champLider>().Length == 2
             && lobby.Top100List.GetComponentsInChildren<champLider>(true).Length == 2, Reply));
@@ -220,6 +238,7 @@ public class ServerJobsTests : ServerTest
         Assert.True(Engine.RunUntil(() => end.me.num.text == "2", Reply));
         Assert.False(lobby.gameObject.activeSelf);
         Assert.Equal("TOP 2", end.topText.text);
+        Assert.Equal(1, Stats.countWin2);
         Assert.Same(end.goalOK, end.sprGoal.sprite);
         Assert.Equal("1 000", end.goalText.text);
         Assert.Equal(rival.Login, end.users[0].login);
@@ -232,6 +251,26 @@ public class ServerJobsTests : ServerTest
         Assert.Equal(coins + 1000, Stats.Coins);
         Assert.True(rival.Ask("getLidersChampOfEnd", P()).GetBool("endchamp"));
         Assert.False(rival.Ask("getLidersChampOfEnd", P()).GetBool("endchamp"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ChampionshipCountdownShowsWholeHoursAndMinutesAndTheTop100Scrolls()
+    {
+        Enrolled();
+        champLobby lobby = null;
+        Open(() => lobby = Lobby(TableScene.Obj("ChampEnd", Vector3.zero)));
+        Assert.True(Engine.RunUntil(() => lobby.Top100List.GetComponentsInChildren<champLider>(true).Length == 2, Reply));
+        Frames((int)(2.5f / Engine.FrameTime)); // of a week-long period, 6 days 23:59:5x are left
+        Assert.Equal(("6", "23", "59"), (lobby.Days.text, lobby.Hours.text, lobby.Minutes.text));
+
+        Tap(lobby.Top100Tab.transform.position);
+        Assert.True(lobby.Top100List.activeSelf);
+        Press(Vector3.zero);
+        Input.SetMouse(Screen(new Vector3(0f, 2f)), true);
+        Engine.Step();
+        Release(new Vector3(0f, 2f));
+        Assert.All(lobby.Top100List.GetComponentsInChildren<champLider>(), l => Assert.Equal(0.5f, l.offsetY)); // as far as the last row
         Assert.Empty(Engine.Errors);
     }
 
@@ -264,6 +303,7 @@ public class ServerJobsTests : ServerTest
                 chatMessage m = Wire(TableScene.Obj("Message", Vector3.zero).AddComponent<chatMessage>());
                 m.lineWidth = 0.3f;
                 m.NormalWidth = 1f;
+                m.wrapInt = 20;
                 Pad("Photo", new Vector3(-1f, -0.5f, -1f), m.transform).tag = "photoZone";
                 return m.gameObject;
             });
@@ -286,10 +326,10 @@ public class ServerJobsTests : ServerTest
         Frames(1);
         Assert.Equal("English", chat.filter);
 
-        chat.input.text = " Hello from here ";
+        chat.input.text = " Hello from here, a table by the window is free ";
         chat.SendMessageToChat();
         Assert.True(Engine.RunUntil(() => chat.messages.Count == 1, Reply));
-        Assert.Equal("Hello from here", chat.messages[0].message.text);
+        Assert.Equal(new[] { "Hello from here, a", "table by the window", "is free" }, chat.messages[0].message.text.Split('\n').Select(l => l.Trim()));
         Assert.Equal(Fox.loginUser + ": Hello from...", last.text.text);
 
         other.Send("SendToChat", P("text", "Privet", "id", "global", "lang", "Russian", "level", 3));

@@ -260,7 +260,7 @@ namespace UnityEngine
             invokes.Add(new Invocation { target = mb, method = method, time = Time.time + time, rate = rate });
         }
 
-        internal static void CancelInvokes(MonoBehaviour mb) { invokes.RemoveAll(i => i.target == mb); }
+        internal static void CancelInvokes(MonoBehaviour mb, string method = null) { invokes.RemoveAll(i => i.target == mb && (method == null || i.method == method)); }
 
         static void RunInvokes()
         {
