@@ -29,7 +29,7 @@ public class MouseEvent : MonoBehaviour {
 		if (Instance_ == null) {
 			Instance_ = this;
 		}
-		if (Instance == this) {
+		if (Instance_ == this) {
 			DontDestroyOnLoad (this.gameObject);
 		} else {
 			Destroy (this.gameObject);

@@ -267,8 +267,7 @@ public class ServerJobsTests : ServerTest
         Tap(lobby.Top100Tab.transform.position);
         Assert.True(lobby.Top100List.activeSelf);
         Press(Vector3.zero);
-        Input.SetMouse(Screen(new Vector3(0f, 2f)), true);
-        Engine.Step();
+        Press(new Vector3(0f, 2f)); // still held: a drag
         Release(new Vector3(0f, 2f));
         Assert.All(lobby.Top100List.GetComponentsInChildren<champLider>(), l => Assert.Equal(0.5f, l.offsetY)); // as far as the last row
         Assert.Empty(Engine.Errors);
