@@ -60,18 +60,18 @@ public class AI :MonoBehaviour
 	/// <summary>
 	/// A candidate aim direction and its score; after sorting, the highest weight is used.
 	/// </summary>
-	public class DircetionHit
+	public class DirectionHit
 	{
 		public Vector2 direct;
 		public int weight;
-		public DircetionHit(Vector2 direct, int weight)
+		public DirectionHit(Vector2 direct, int weight)
 		{
 			this.direct = direct;
 			this.weight = weight;
 		}
 
 	}
-	public List<DircetionHit> DirectionHits;
+	public List<DirectionHit> DirectionHits;
 	Vector3 Direct(RaycastHit2D hit)
 	{
 		Vector3 direct = Vector3.zero;
@@ -98,7 +98,7 @@ public class AI :MonoBehaviour
 	/// for the normal, taken as degrees. Callers subtract it from a hit point to back off from the
 	/// cushion.
 	/// </summary>
-	public Vector3 ShiftNoraml(RaycastHit2D hit, float radius)
+	public Vector3 ShiftNormal(RaycastHit2D hit, float radius)
 	{
 		Vector2 v = hit.normal;
 		Vector3 vecNormal = new Vector3(hit.normal.x, hit.normal.y, -1);
@@ -150,24 +150,24 @@ public class AI :MonoBehaviour
 
 								Vector3 direct = Direct(lineDiaHit);
 								RaycastHit2D[] AllBallHit = Physics2D.CircleCastAll(transform.position + new Vector3((direct.normalized * radius / 10).x, (direct.normalized * radius / 10).y), radius, direct);
-								RaycastHit2D ballHitCircl1 = lineDiaHit;
+								RaycastHit2D ballHitCircle1 = lineDiaHit;
 								for (int i = 0; i < AllBallHit.Length; i++)
 								{
-									ballHitCircl1 = AllBallHit[i];
+									ballHitCircle1 = AllBallHit[i];
 
-									if (ballHitCircl1.collider.tag != "ball")
+									if (ballHitCircle1.collider.tag != "ball")
 										break;
-									if (ballHitCircl1.collider.tag == "ball" && ballHitCircl1.collider.GetComponent<Ball>() == ball)
+									if (ballHitCircle1.collider.tag == "ball" && ballHitCircle1.collider.GetComponent<Ball>() == ball)
 									{
-										Vector3 direct2 = Direct(ballHitCircl1);
-										RaycastHit2D[] AllSecundHit1 = Physics2D.CircleCastAll(transform.position + new Vector3((direct2.normalized * radius / 10).x, (direct2.normalized * radius / 10).y), radius, direct2);
-										RaycastHit2D ballHitCirkl = lineDiaHit;
-										for (int i2 = 0; i2 < AllSecundHit1.Length; i2++)
+										Vector3 direct2 = Direct(ballHitCircle1);
+										RaycastHit2D[] AllSecondHit1 = Physics2D.CircleCastAll(transform.position + new Vector3((direct2.normalized * radius / 10).x, (direct2.normalized * radius / 10).y), radius, direct2);
+										RaycastHit2D ballHitCircle = lineDiaHit;
+										for (int i2 = 0; i2 < AllSecondHit1.Length; i2++)
 										{
-											ballHitCirkl = AllSecundHit1[i2];
-											if (ballHitCircl1.collider.tag == "luza")
+											ballHitCircle = AllSecondHit1[i2];
+											if (ballHitCircle1.collider.tag == "luza")
 											{
-												DirectionHits.Add(new DircetionHit(direct2, 7));
+												DirectionHits.Add(new DirectionHit(direct2, 7));
 											}
 										}
 									}
@@ -262,7 +262,7 @@ public class AI :MonoBehaviour
 					if (lineDiaHit1.collider.tag == "ball" && ball == lineDiaHit1.collider.GetComponent<Ball>() && GetRulesBall(ball))
 					{
 						Debug.DrawLine(whiteBall.transform.position + new Vector3((directLine.normalized * radius / 10).x, (directLine.normalized * radius / 10).y), lineDiaHit1.point, new Color(255, 0, 255));
-						DirectionHits.Add(new DircetionHit(directLine, 1));
+						DirectionHits.Add(new DirectionHit(directLine, 1));
 						// The direction from the contact point to the ball's centre is the way the
 						// struck ball travels.
 						Vector2 directBall = (new Vector2(lineDiaHit1.transform.position.x, lineDiaHit1.transform.position.y) - lineDiaHit1.point).normalized;
@@ -278,7 +278,7 @@ public class AI :MonoBehaviour
 								Debug.DrawLine(lineDiaHit1.transform.position, hitToLuza.point, new Color(0, 0, 255));
 								// A straight pot scores 10. origAngle equals angle, so the
 								// subtraction adds nothing.
-								DirectionHits.Add(new DircetionHit(directLine, 10 - (int)((Mathf.Abs(origAngle - angle)) / 5)));
+								DirectionHits.Add(new DirectionHit(directLine, 10 - (int)((Mathf.Abs(origAngle - angle)) / 5)));
 								break;
 							}
 							if (hitToLuza.collider.tag == "board")
@@ -286,7 +286,7 @@ public class AI :MonoBehaviour
 								Vector3 direct1 = Direct(hitToLuza, lineDiaHit1.transform);
 								// The bank cast starts radius+0.2 back from the cushion along the
 								// normal, so it does not begin inside the board.
-								Vector3 indent = ShiftNoraml(hitToLuza, radius + 0.2f);
+								Vector3 indent = ShiftNormal(hitToLuza, radius + 0.2f);
 								Debug.DrawLine(lineDiaHit1.transform.position, new Vector3(hitToLuza.point.x, hitToLuza.point.y) - indent, new Color(0, 0, 255));
 								Debug.DrawRay(new Vector3(hitToLuza.point.x, hitToLuza.point.y) - indent, direct1, Color.yellow);
 
@@ -301,7 +301,7 @@ public class AI :MonoBehaviour
 									{
 										Debug.DrawLine(hitToLuza.point, hit2.point, new Color(0, 0, 255));
 										// A one-cushion pot scores 9, one below a straight pot.
-										DirectionHits.Add(new DircetionHit(directLine, 9 - (int)((Mathf.Abs(origAngle - angle)) / 5)));
+										DirectionHits.Add(new DirectionHit(directLine, 9 - (int)((Mathf.Abs(origAngle - angle)) / 5)));
 										break;
 									}
 									if (hit2.collider.tag == "board" || (hit2.collider.tag == "ball" && hit2.collider.GetComponent<Ball>() != ball))
@@ -335,7 +335,7 @@ public class AI :MonoBehaviour
 		{
 			// If nothing was found, a random direction with weight 1 is added so SetCueToPosition
 			// and Kick always have an entry.
-			DirectionHits.Add(new DircetionHit(new Vector2(Random.Range(-1f,1f),Random.Range(-1f, 1f)), 1));
+			DirectionHits.Add(new DirectionHit(new Vector2(Random.Range(-1f,1f),Random.Range(-1f, 1f)), 1));
 		}
 		SetCueToPosition(true);
 		aiprogress.SetActive(false);
@@ -369,13 +369,13 @@ public class AI :MonoBehaviour
 	/// The order is descending by weight; List.Sort is not stable, so ties can come out in any
 	/// order.
 	/// </summary>
-	int SortDirectionHits(DircetionHit a, DircetionHit b)
+	int SortDirectionHits(DirectionHit a, DirectionHit b)
 	{
 		return b.weight - a.weight;
 	}
 	void Start()
 	{
-		DirectionHits = new List<DircetionHit>();
+		DirectionHits = new List<DirectionHit>();
 		bitok = whiteBall.GetComponent<Bitok>();
 		Players.OnSetPlayer += OnSetPlayer;
 		// Levels 0 to 7 widen the sweep and shrink the step as they rise. Levels above 8 get 0.5

@@ -32,8 +32,8 @@ public class Bid : MonoBehaviour {
 
 
     public Button buttonBidUp, buttonPlay;
-    private float timeToShiftCurcor1;
-    private float timeToShiftCurcor2;
+    private float timeToShiftCursor1;
+    private float timeToShiftCursor2;
     private Vector3 oldPosCursor1, oldPosCursor2;
     private Vector3 newPosCursor1, newPosCursor2;
 
@@ -54,12 +54,12 @@ public class Bid : MonoBehaviour {
         buttonPlay.OnPushButton += OnButtonPlay;
 
         cursorPos1 = 0;
-        timeToShiftCurcor1 = Time.time + 0.2f;
+        timeToShiftCursor1 = Time.time + 0.2f;
         oldPosCursor1=cursor1.transform.position;
         newPosCursor1 = new Vector3(cursor1.transform.position.x, lineBids[cursorPos1].transform.position.y, cursor1.transform.position.z);
 
         cursorPos2 = 0;
-        timeToShiftCurcor2 = Time.time + 0.2f;
+        timeToShiftCursor2 = Time.time + 0.2f;
         oldPosCursor2 = cursor2.transform.position;
         newPosCursor2 = new Vector3(cursor2.transform.position.x, lineBids[cursorPos2].transform.position.y, cursor2.transform.position.z);
 
@@ -164,7 +164,7 @@ public class Bid : MonoBehaviour {
         if (pos < 0 || pos >= lineBids.Length || pos >= scoreBids.Length)
             return;
         cursorPos2 = pos;
-        timeToShiftCurcor2 = Time.time + 0.2f;
+        timeToShiftCursor2 = Time.time + 0.2f;
         oldPosCursor2 = cursor2.transform.position;
         newPosCursor2 = new Vector3(cursor2.transform.position.x, lineBids[cursorPos2].transform.position.y, cursor2.transform.position.z);
         // The agreed stake may change because it is the minimum of both cursors.
@@ -185,7 +185,7 @@ public class Bid : MonoBehaviour {
                     if (scoreBids[cursorPos1 + 1] <= Stats.Coins)
                     {
                         cursorPos1++;
-                        timeToShiftCurcor1 = Time.time + 0.2f;
+                        timeToShiftCursor1 = Time.time + 0.2f;
                         oldPosCursor1 = cursor1.transform.position;
                         newPosCursor1 = new Vector3(cursor1.transform.position.x, lineBids[cursorPos1].transform.position.y, cursor1.transform.position.z);
                         SetMinBid();
@@ -283,9 +283,9 @@ public class Bid : MonoBehaviour {
         {
             // Cursor moves animate over 0.2 s; dif goes from 0 to 1 as the time runs out, e.g.
             // 0.05 s left gives 0.75.
-            if (timeToShiftCurcor1 >= Time.time)
+            if (timeToShiftCursor1 >= Time.time)
             {
-                float dif = 1-(timeToShiftCurcor1 - Time.time) / 0.2f;
+                float dif = 1-(timeToShiftCursor1 - Time.time) / 0.2f;
 
                 cursor1.transform.position = Vector3.Lerp(oldPosCursor1, newPosCursor1, dif);
             }
@@ -294,9 +294,9 @@ public class Bid : MonoBehaviour {
                 // After the animation ends, snap exactly to the target position.
                 cursor1.transform.position = Vector3.Lerp(oldPosCursor1, newPosCursor1, 1);
             }
-            if (timeToShiftCurcor2 >= Time.time)
+            if (timeToShiftCursor2 >= Time.time)
             {
-                float dif = 1 - (timeToShiftCurcor2 - Time.time) / 0.2f;
+                float dif = 1 - (timeToShiftCursor2 - Time.time) / 0.2f;
 
                 cursor2.transform.position = Vector3.Lerp(oldPosCursor2, newPosCursor2, dif);
             }

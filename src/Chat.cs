@@ -1,6 +1,6 @@
 /*
  * Keeps an in-memory log of the latest chat messages and notifies listeners through the static
- * OnReciveMessage action each time one is added. Each Message stamps itself with the local hour
+ * OnReceiveMessage action each time one is added. Each Message stamps itself with the local hour
  * and minute when it is created.
  */
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ public static class Chat {
     /// <summary>
     /// Starts as an empty lambda, so it can be invoked without a null check.
     /// </summary>
-    public static System.Action<Message> OnReciveMessage = message => { };
+    public static System.Action<Message> OnReceiveMessage = message => { };
 
     public static void AddMessage(string id, string text, string lang, string login, string name, int level, int likes) {
 
@@ -21,7 +21,7 @@ public static class Chat {
 
         messages.Add(mes);
 
-        OnReciveMessage(mes);
+        OnReceiveMessage(mes);
 
         // Trimming after the add and the notify keeps at most 100 messages, so the 101st pushes
         // out the oldest.

@@ -132,7 +132,7 @@ public class ChatInGame : MonoBehaviour {
     /// <summary>
     /// Shows the opponent's message on the right; it is ignored entirely while muted.
     /// </summary>
-    public void Recive(string type, string content)
+    public void Receive(string type, string content)
     {
         if (isMute == false)
         {

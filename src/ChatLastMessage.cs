@@ -15,7 +15,7 @@ public class ChatLastMessage : MonoBehaviour {
 
 		// Subscribed here and removed in OnDestroy, so a destroyed label is never updated by a
 		// static event.
-		Chat.OnReciveMessage += ReciveMessage;
+		Chat.OnReceiveMessage += ReceiveMessage;
 
 		Chat.Message lastmessage  = Chat.GetMessages ().FindLast (x => x.id == chanel);
 		if (lastmessage != null) {
@@ -27,10 +27,10 @@ public class ChatLastMessage : MonoBehaviour {
 	}
 
 	void OnDestroy () {
-		Chat.OnReciveMessage -= ReciveMessage;
+		Chat.OnReceiveMessage -= ReceiveMessage;
 	}
 
-	private void ReciveMessage (Chat.Message message) {
+	private void ReceiveMessage (Chat.Message message) {
 		if (message.id == chanel) {
 			text.text = message.name + ": " + Tools.TruncateLongStringAtWord (message.text, 10, "...");
 		}

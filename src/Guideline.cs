@@ -77,9 +77,9 @@ public class Guideline : MonoBehaviour {
 
 
     /// <summary>
-    /// lenght from 0 to 10 scales deflection lines as a fraction of 10 units, e.g. 5 draws half.
+    /// length from 0 to 10 scales deflection lines as a fraction of 10 units, e.g. 5 draws half.
     /// </summary>
-    public void Turn(Transform transformTurn, RaycastHit2D hit, float lenght = 1.0f)
+    public void Turn(Transform transformTurn, RaycastHit2D hit, float length = 1.0f)
     {
 
         Transform a = transformTurn;
@@ -114,7 +114,7 @@ public class Guideline : MonoBehaviour {
             // Reflects the incoming path across the cushion to draw the rebound.
             Vector3 endPointlLine = Vector3.Reflect(a.position - h, perpendicularLine).normalized;
             Vector3 nextPointLine = new Vector3(endPointlLine.x, endPointlLine.y, -1) * 10 + h;
-            nextPointLine = Vector3.Lerp(shortpoint, nextPointLine, (1-((10-lenght)/10)));
+            nextPointLine = Vector3.Lerp(shortpoint, nextPointLine, (1-((10-length)/10)));
             LineA.SetPosition(1, nextPointLine);
             LineB.enabled = false;
             Color32 color = new Color32(255, 255, 255, 255);
@@ -143,7 +143,7 @@ public class Guideline : MonoBehaviour {
                 LineA.enabled = false;
                 nextPointLine = new Vector3(endPointlLine.x, endPointlLine.y, -1) * 10 + h;
                 RaycastHit2D hit2 = GetDirect(Circle.transform.position, nextPointLine - shortpoint, bitok.radius);
-                hintLine.Turn(Circle.transform, hit2, lenght);
+                hintLine.Turn(Circle.transform, hit2, length);
             }
         }
 
@@ -183,14 +183,14 @@ public class Guideline : MonoBehaviour {
             }
             perpendicularLine = new Vector3(endPos.x, endPos.y).normalized * 10 + hit.transform.position - (hit.transform.position - h);
             perpendicularLine = new Vector3(perpendicularLine.x, perpendicularLine.y, -1) - hmr;
-            perpendicularLine = Vector3.Lerp(shortpoint, perpendicularLine, (1-((10-lenght)/10)));
+            perpendicularLine = Vector3.Lerp(shortpoint, perpendicularLine, (1-((10-length)/10)));
             LineA.SetPosition(1, perpendicularLine);
             pathDestoA = perpendicularLine;
          
             LineB.SetPosition(0, shortpoint);
             perpendicularLine = (hit.transform.position - h).normalized * 10 + hit.transform.position;
             perpendicularLine = new Vector3(perpendicularLine.x, perpendicularLine.y, -1);
-            perpendicularLine = Vector3.Lerp(shortpoint, perpendicularLine, (1-((10-lenght)/10)));
+            perpendicularLine = Vector3.Lerp(shortpoint, perpendicularLine, (1-((10-length)/10)));
             LineB.SetPosition(1, perpendicularLine);
             pathDestoB = perpendicularLine;
            
@@ -245,7 +245,7 @@ public class Guideline : MonoBehaviour {
                 // The hint cast starts four radii along the object-ball path, clearing the ghost
                 // ball's own collider.
                 RaycastHit2D hit2 = GetDirect(Circle.transform.position + (perpendicularLine - shortpoint).normalized * (bitok.radius*4), perpendicularLine - shortpoint, bitok.radius);
-                hintLine.Turn(Circle.transform, hit2, lenght);
+                hintLine.Turn(Circle.transform, hit2, length);
             }
         }
 

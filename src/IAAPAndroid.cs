@@ -34,13 +34,13 @@ public class IAAPAndroid : MonoBehaviour
         if (result.IsSuccess)
         {
             AndroidInAppPurchaseManager.Client.RetrieveProducDetails();
-            AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += OnRetriveProductsFinised;
+            AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += OnRetrieveProductsFinished;
         }
     }
 
-    private static void OnRetriveProductsFinised(BillingResult result)
+    private static void OnRetrieveProductsFinished(BillingResult result)
     {
-        AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetriveProductsFinised;
+        AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= OnRetrieveProductsFinished;
 
         if (result.IsSuccess)
         {

@@ -72,9 +72,9 @@ public class KickPanel : MonoBehaviour {
                 dist = maxVerticalLimit;
             }
 
-            float ppp = 1f - dist / maxVerticalLimit;
+            float unpulled = 1f - dist / maxVerticalLimit;
 
-            cue.transform.localScale = new Vector3(1f-ppp, 1f, 1);
+            cue.transform.localScale = new Vector3(1f-unpulled, 1f, 1);
 
             force = dist * maxForce / maxVerticalLimit;
 
@@ -82,9 +82,9 @@ public class KickPanel : MonoBehaviour {
 
             gBitok.setCueOffset(cueOffset);
 
-            cursor.transform.localPosition = new Vector3(ppp*maxLenght, 0, 0);
+            cursor.transform.localPosition = new Vector3(unpulled*maxLenght, 0, 0);
 
-            spr.color = colors.Evaluate(1f - ppp); 
+            spr.color = colors.Evaluate(1f - unpulled); 
 
 
         }

@@ -75,7 +75,7 @@ public class Main : MonoBehaviour {
     public SpriteRenderer timeSpPlayer2;
 
     /// <summary>
-    /// Counts calls to Revahs. The table is reset on the second call and the count goes back to 0.
+    /// Counts calls to Revanch. The table is reset on the second call and the count goes back to 0.
     /// </summary>
     private int revans;
 
@@ -270,7 +270,7 @@ public class Main : MonoBehaviour {
     /// Resets rules, balls and both Lotok trays only on the second call. The first call just
     /// counts.
     /// </summary>
-    public void Revahs() {
+    public void Revanch() {
 
         revans++;
         if (revans >= 2) {

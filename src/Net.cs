@@ -27,11 +27,11 @@ public static class Net {
                 break;
 
             case "Chat":
-                ChatInGame.Instance.Recive(data.GetUtfString("type"), data.GetUtfString("content"));
+                ChatInGame.Instance.Receive(data.GetUtfString("type"), data.GetUtfString("content"));
                 break;
 
             case "Revanch":
-                Main.instance.Revahs();
+                Main.instance.Revanch();
                 break;
 
             case "Force":

@@ -126,8 +126,8 @@ public class Prefs : MonoBehaviour
 			XmlSerializer ser = new XmlSerializer(typeof(List<string>));
 			XmlTextReader reader = new XmlTextReader ( new StringReader( lists  ) );
 			reader.XmlResolver = null;
-			List<string> listeqsJsons = ser.Deserialize(reader) as List<string> ;
-			foreach(string s in listeqsJsons)
+			List<string> savedJsons = ser.Deserialize(reader) as List<string> ;
+			foreach(string s in savedJsons)
 			{
 				prefs.Add(SFSObject.NewFromJsonData(s)as SFSObject);
 			}

@@ -14,11 +14,11 @@ public class Revanch : MonoBehaviour {
 			data.PutUtfString ("CMD", "Revanch");
 			Net.AddSystemData (data);
 			EndLevel.instance.hitRevanch = true;
-			Main.instance.Revahs ();
-			// In local modes (ai or twoplayers) Revahs is called a second time, once for each
+			Main.instance.Revanch ();
+			// In local modes (ai or twoplayers) Revanch is called a second time, once for each
 			// side, since no remote player will answer.
 			if (session.Instance.TypeGame1 == session.eTypeGame.ai || session.Instance.TypeGame1 == session.eTypeGame.twoplayers) {
-				Main.instance.Revahs ();
+				Main.instance.Revanch ();
 			}
 
 

@@ -35,7 +35,7 @@ public class SoundCache: MonoBehaviour
 		AudioClip c = GetSound(Name);
 		if (c!=null)
 		{
-			float lenght = c.length;
+			float length = c.length;
 			GameObject go = new GameObject("AudioClip#"+Name);
 			AudioSource audio = go.AddComponent<AudioSource>();
 			audio.clip=c;
@@ -52,7 +52,7 @@ public class SoundCache: MonoBehaviour
 			}
 			audio.Play();
 			// Each sound gets its own object, destroyed 0.2 s after the clip ends.
-			Destroy(audio.gameObject,lenght/audio.pitch+0.2f);
+			Destroy(audio.gameObject,length/audio.pitch+0.2f);
 		}
 	}
 	void Awake()

@@ -63,7 +63,7 @@ public class chatIn : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		Chat.OnReciveMessage += OnReciveMessages;
+		Chat.OnReceiveMessage += OnReceiveMessages;
 
 		foreach (Chat.Message message in Chat.GetMessages()) {
 			// Locked for each message rather than around the whole loop, so an incoming message
@@ -88,12 +88,12 @@ public class chatIn : MonoBehaviour {
 
 	void OnDestroy () {
 
-		Chat.OnReciveMessage -= OnReciveMessages;
+		Chat.OnReceiveMessage -= OnReceiveMessages;
 
 	}
 
 
-	private void OnReciveMessages (Chat.Message message) {
+	private void OnReceiveMessages (Chat.Message message) {
 
 		lock (messages) {
 			// Messages from other channels are dropped; with a filter set, only messages in that

@@ -133,7 +133,7 @@ public class RulesTests : GameTest
         ai.angleAccuracy = 10;
         Players.Switch();
         Assert.True(Engine.RunUntil(() => ai.isEndBrain, 200));
-        AI.DircetionHit best = ai.DirectionHits[0];
+        AI.DirectionHit best = ai.DirectionHits[0];
         Assert.Equal(10, best.weight);
         Assert.True(Vector2.Angle(best.direct, new Vector2(1f, 1f)) < 3f);
 

@@ -35,7 +35,7 @@ public abstract class GameTest : IDisposable
         PhotoCache.Photos.Clear();
         PhotoCache.OnLoadPhoto = p => { };
         Chat.GetMessages().Clear();
-        Chat.OnReciveMessage = m => { };
+        Chat.OnReceiveMessage = m => { };
         Back.scenes.Clear();
         IAAPAndroid.isSuccess = false;
         TableScene.Register();
