@@ -329,8 +329,7 @@ public class Bitok : MonoBehaviour {
         GetComponent<Ball>().Revert();
         //ставим биток в любом месте - у руки
         bool isFind = true;
-        Vector3 mp ;
-        mp = new Vector3();
+        Vector3 mp = new Vector3();
         // Retries until a spot is 0.5 from every other ball; if no such spot exists this loop
         // never ends.
         while (isFind)

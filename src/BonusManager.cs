@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System;
 
 /// <summary>
 /// Queues reward popups so only one BonusWin is visible at a time, shown in arrival order.
@@ -41,7 +40,7 @@ public class BonusManager : MonoBehaviour {
         bonuses = new List<BonusConfig>();
         isHide = true;
 
-        win.OnHide += new Action(OnHide);
+        win.OnHide += OnHide;
     }
 
     /// <summary>

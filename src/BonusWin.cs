@@ -16,11 +16,11 @@ public class BonusWin : MonoBehaviour {
     /// <summary>
     /// Starts as an empty delegate so Hide can invoke it with no subscriber.
     /// </summary>
-    public Action OnHide = new Action(() => { });
+    public Action OnHide = () => { };
 	
 	void Start()
     {
-		btnClose.OnPushButton += new Action<Button>(Close);
+		btnClose.OnPushButton += Close;
 		// Hiding in Start also fires OnHide once with an empty queue, which BonusManager treats as
 		// idle.
 		Hide();
@@ -28,9 +28,7 @@ public class BonusWin : MonoBehaviour {
 
     void OnDestroy()
     {
-        // Removes Close with a new delegate; this works because delegate equality compares target
-        // and method.
-        btnClose.OnPushButton -= new Action<Button>(Close);
+        btnClose.OnPushButton -= Close;
     }
 
     public void Show(FortuneCell.eType type, int count, string bonusID = "", int id = 0)

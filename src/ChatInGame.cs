@@ -123,7 +123,7 @@ public class ChatInGame : MonoBehaviour {
         }
         if (type == eType.smile)
         {
-            GameObject go = (GameObject)Instantiate(ropePref, new Vector3(-3.5f, 5.46f), ropePref.transform.rotation);
+            GameObject go = Instantiate(ropePref, new Vector3(-3.5f, 5.46f), ropePref.transform.rotation);
             // content must be a valid index into smiles, otherwise parsing or indexing throws.
             go.GetComponent<RopeSystem>().smileSPR.sprite = smiles[int.Parse(content)];
         }
@@ -147,7 +147,7 @@ public class ChatInGame : MonoBehaviour {
                 // The received index is checked before it is used on smiles.
                 if (int.TryParse(content, out index) && index >= 0 && index < smiles.Length)
                 {
-                    GameObject go = (GameObject)Instantiate(ropePref, new Vector3(3.5f, 5.46f), ropePref.transform.rotation);
+                    GameObject go = Instantiate(ropePref, new Vector3(3.5f, 5.46f), ropePref.transform.rotation);
                     go.GetComponent<RopeSystem>().smileSPR.sprite = smiles[index];
                 }
             }

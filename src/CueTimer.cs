@@ -14,9 +14,7 @@ public class CueTimer : MonoBehaviour
             if (Instance_ == null)
             {
                 GameObject g = new GameObject("CueTimer");
-                // AddComponent already returns the component; GetComponent gives the same
-                // instance.
-                Instance_ = g.AddComponent<CueTimer>().GetComponent<CueTimer>();
+                Instance_ = g.AddComponent<CueTimer>();
             }
 
             return Instance_;

@@ -236,7 +236,7 @@ public class CueUpdate : MonoBehaviour
 
                     // Fraction elapsed, clamped to 0..1; for example 900 s left of 3600 gives
                     // 0.75. If secm is 0 the result is not a number.
-                    float progress = 1 - ((float)sec / (float)secm);
+                    float progress = 1 - ((float)sec / secm);
 
                     if (progress < 0)
                         progress = 0;

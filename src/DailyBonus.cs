@@ -54,7 +54,7 @@ public class DailyBonus : MonoBehaviour
             foreach (GameObject ch in checks)
                 ch.SetActive(false);
             // Marks every day up to and including today, so checks needs at least seven entries.
-            for (int i = 0; i < ((int)numDay + 1); i++)
+            for (int i = 0; i < numDay + 1; i++)
             {
                 checks[i].SetActive(true);
             }

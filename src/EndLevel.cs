@@ -56,7 +56,7 @@ public class EndLevel : MonoBehaviour {
 
         // Bar fill is the fraction of the current level already earned, e.g. 30 of 120 gives 0.25.
         // Divides by the level cost cached in Start, so a zero cost makes the bar NaN.
-        float value = (float)currentExpFromEndLevel / (float)nextExpFromEndLevel;
+        float value = (float)currentExpFromEndLevel / nextExpFromEndLevel;
         oldExpBar.localScale = new Vector2(value, 1f);
         newExpBar.localScale = new Vector2(value, 1f);
 
@@ -221,7 +221,7 @@ public class EndLevel : MonoBehaviour {
                 }
             }
 
-            float value = (float)currentExp / (float)nextExpFromEndLevel;
+            float value = currentExp / nextExpFromEndLevel;
             newExpBar.localScale = new Vector2(value, 1f);
         }
     }

@@ -16,7 +16,7 @@ public class FortuneFreeButton : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
     {
-        btn.OnPushButton += new Action<Button>(Spin);
+        btn.OnPushButton += Spin;
 
 	}
 
@@ -46,7 +46,7 @@ public class FortuneFreeButton : MonoBehaviour {
 
                  // Progress is elapsed time over total, clamped to 0..1, e.g. 300 of 1200 seconds
                  // left gives 0.75.
-                 float progress = 1f - ((float)seconds / (float)_seconds);
+                 float progress = 1f - ((float)seconds / _seconds);
                  if (progress > 1f) progress = 1f;
                  if (progress < 0f) progress = 0f;
                  timerProgress.localScale = new Vector3(progress, 1f, 1f);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using System;
 
 /// <summary>
 /// Fortune wheel: fills eight slots at random, spins on paid or free press, and pays the slot under
@@ -28,8 +27,8 @@ public class FortuneWheel : MonoBehaviour {
     {
         SetFortuneWheel();
         oldnum = 1;
-        spintBtn.OnPushButton += new Action<Button>(Spin);
-        freespintBtn.OnPushButton += new Action<Button>(Spin);
+        spintBtn.OnPushButton += Spin;
+        freespintBtn.OnPushButton += Spin;
 	}
 
     /// <summary>

@@ -151,10 +151,8 @@ public class Guideline : MonoBehaviour {
         if (hit.collider.tag == "ball")
         {
             LineB.enabled = true;
-            Vector3 pathDestoA;
-            pathDestoA = new Vector3();
-            Vector3 pathDestoB;
-            pathDestoB = new Vector3();
+            Vector3 pathDestoA = new Vector3();
+            Vector3 pathDestoB = new Vector3();
             
             Vector2 normal2D = hit.normal;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 
 /// <summary>
 /// Hint button: spends one hint to turn on the rebound guide for the current shot.
@@ -17,7 +16,7 @@ public class HintBtn : MonoBehaviour {
 	void Start () 
     {
         count.text = Stats.Hint.ToString("# ### ##0").Trim();
-        btn.OnPushButton += new Action<Button>(OnEnableHint);
+        btn.OnPushButton += OnEnableHint;
 
 	
 	}

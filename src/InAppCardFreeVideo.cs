@@ -85,7 +85,7 @@ public class InAppCardFreeVideo : MonoBehaviour
 			{
 				// Fraction of the cooldown elapsed, 0 at start to 1 at the end; with startSeconds
 				// 600 and 150 left this gives 0.75.
-				f = 1-(float)t.GetSeconds()/(float)t.startSeconds;
+				f = 1-(float)t.GetSeconds()/t.startSeconds;
 			} 
 
 			return f;

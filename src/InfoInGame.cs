@@ -21,14 +21,14 @@ public class InfoInGame : MonoBehaviour {
 	}
 
 	void Awake(){
-		instance = gameObject.GetComponent<InfoInGame> ();
+		instance = this;
 	}
 
 	// Use this for initialization
 	void Start () {
 		anim = GetComponent<Animator> ();
 		// Animator speed is 1/time, so a one-second clip plays for time seconds, 2 by default.
-		anim.speed = 1 / (float)time;
+		anim.speed = 1 / time;
 		messages = new List<string> ();
 	}
 

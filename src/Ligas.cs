@@ -47,8 +47,7 @@ public class Ligas : MonoBehaviour {
 		get {
 			if (Ligas.Instance_ == null) {
 				GameObject obj = new GameObject("Ligas");               
-                Ligas script = obj.AddComponent<Ligas>();
-                Ligas.Instance_ = script.GetComponent<Ligas>();
+                Ligas.Instance_ = obj.AddComponent<Ligas>();
             }
 
 			return Ligas.Instance_;

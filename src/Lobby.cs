@@ -76,7 +76,7 @@ public class Lobby : MonoBehaviour {
     }
 
     void Awake() {
-        instance = GetComponent<Lobby>();
+        instance = this;
 
         Hide();
     }

@@ -40,7 +40,7 @@ public class LobbyLigas : MonoBehaviour{
                         lby.maxGoal[i].text = liga.GoalScore.ToString();
                     }
 
-                    lby.progress.localScale = new Vector3((float)liga.Score / (float)liga.GoalScore, 1, 1);
+                    lby.progress.localScale = new Vector3((float)liga.Score / liga.GoalScore, 1, 1);
                     lby.score.text = liga.Score + " / <size=110>" + liga.GoalScore + "</size>";
 
                     currentLobby = lby;

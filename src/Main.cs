@@ -93,7 +93,7 @@ public class Main : MonoBehaviour {
 
     void Awake () {
 
-        instance = GetComponent<Main>();
+        instance = this;
     }
 
 

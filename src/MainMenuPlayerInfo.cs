@@ -72,8 +72,7 @@ public class MainMenuPlayerInfo : MonoBehaviour {
 	/// </summary>
 	public static Sprite GetFlag(string flagFile){
 		string src = "Flags/" + flagFile;
-		Sprite obj = Resources.Load<Sprite>(src) as Sprite;
-		return obj;
+		return Resources.Load<Sprite>(src);
 	}
 	
 	// Update is called once per frame

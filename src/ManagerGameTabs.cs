@@ -11,7 +11,7 @@ public class ManagerGameTabs : MonoBehaviour {
 		get {
 			if (Instance_ == null) {
 				// Created on demand when no instance is assigned.
-				Instance_ = new GameObject ("ManagerGameTabs").AddComponent<ManagerGameTabs> ().GetComponent<ManagerGameTabs> ();
+				Instance_ = new GameObject ("ManagerGameTabs").AddComponent<ManagerGameTabs> ();
 			}
 			return Instance_;
 		}

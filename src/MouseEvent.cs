@@ -11,7 +11,7 @@ public class MouseEvent : MonoBehaviour {
 	public static MouseEvent Instance{
 		get {
 			if (Instance_ == null) {
-				Instance_ = new GameObject ("MouseEvent").AddComponent<MouseEvent> ().GetComponent<MouseEvent> ();
+				Instance_ = new GameObject ("MouseEvent").AddComponent<MouseEvent> ();
 			}
 			return Instance_;
 		}

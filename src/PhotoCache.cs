@@ -12,7 +12,7 @@ public static class PhotoCache {
     public static Dictionary<string, Sprite> Photos = new Dictionary<string, Sprite>();
 
 
-    public static System.Action<Photo> OnLoadPhoto = new System.Action<Photo>(photo => { });
+    public static System.Action<Photo> OnLoadPhoto = photo => { };
 
 
     /// <summary>

@@ -22,8 +22,7 @@ public class Prefs : MonoBehaviour
 			if (Instance_==null)
 			{
 				GameObject obj = new GameObject("Prefs");
-				Prefs pr = obj.AddComponent<Prefs>();
-				Instance_=pr.GetComponent<Prefs>();
+				Instance_=obj.AddComponent<Prefs>();
 			}
 			return Instance_;
 		}

@@ -244,7 +244,7 @@ public class Prize : MonoBehaviour
 
 			if (timer != null)
 			{
-				result = 1f - ((float)timer.GetSeconds() / (float)timer.startSeconds);
+				result = 1f - ((float)timer.GetSeconds() / timer.startSeconds);
 			}
 
 			return result;

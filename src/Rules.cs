@@ -86,7 +86,7 @@ public class Rules : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        instance = GetComponent<Rules>();
+        instance = this;
     }
     #endregion
 

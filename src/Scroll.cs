@@ -92,7 +92,7 @@ public class Scroll : MonoBehaviour {
 		float aspectRatio;
 
 		orthographicSize = Camera.main.orthographicSize;
-		aspectRatio = (float)Screen.width / (float)Screen.height;
+		aspectRatio = (float)Screen.width / Screen.height;
 		screenWidth =  orthographicSize * aspectRatio;
 
 		return screenWidth;

@@ -35,7 +35,6 @@ public static class SpriteFromTexture
 
 	public static void Create(Texture2D tex, out Sprite sp)
 	{
-		Sprite sprite = null;
 		if (tex!=null)
 		{
 			int x = tex.width;
@@ -44,7 +43,7 @@ public static class SpriteFromTexture
 		}
 		else
 		{
-			sp = sprite;
+			sp = null;
 		}
 	}
 }

@@ -329,7 +329,7 @@ public static class Stats
 	/// </summary>
 	public static float GetFloatLevel()
 	{
-		return (float)GetCurrentExpFromExp(totalExp)/(float)GetLevelExpFromTotalExp(totalExp);
+		return (float)GetCurrentExpFromExp(totalExp)/GetLevelExpFromTotalExp(totalExp);
 	}
 
 	public static void ReloadStats()

@@ -46,7 +46,7 @@ public class ball_decals : MonoBehaviour {
 			oldPosShadow = new Vector3(ShX, Shy, 0);
 
 
-			angle = angle = mt.Angle2 (light_pos.position, transform.position, 0);
+			angle = mt.Angle2 (light_pos.position, transform.position, 0);
 
 			Sin_alpha = Mathf.Sin (angle * Mathf.PI / 180);
 			Cos_alpha = Mathf.Cos (angle * Mathf.PI / 180);

@@ -71,7 +71,7 @@ public class champEnd : MonoBehaviour {
 
         foreach (GameObject liga in ligas)
         {
-            liga.gameObject.SetActive(false);
+            liga.SetActive(false);
         }
 
 

@@ -662,7 +662,7 @@ public class champLobby : MonoBehaviour {
                 }
                 if (hit.collider.gameObject == Top10Tab && !Top10List.activeSelf)
                 {
-                    OnlineTab.GetComponent<SpriteRenderer>().color = DisabledTab; ;
+                    OnlineTab.GetComponent<SpriteRenderer>().color = DisabledTab;
                     Top10Tab.GetComponent<SpriteRenderer>().color = EnabledTab;
                     Top100Tab.GetComponent<SpriteRenderer>().color = DisabledTab;
                     Top10List.SetActive(true);

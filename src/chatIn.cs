@@ -132,7 +132,7 @@ public class chatIn : MonoBehaviour {
 			} 
 		}
 
-		chatMessage cm = ((GameObject)Instantiate (messagePrefab, pos, Quaternion.identity)).GetComponent<chatMessage>();
+		chatMessage cm = Instantiate (messagePrefab, pos, Quaternion.identity).GetComponent<chatMessage>();
 		//userName,login,userIco,time,message,size
 		cm.message.text = text;
 		cm.userName.text = name;
@@ -170,7 +170,7 @@ public class chatIn : MonoBehaviour {
 			if (input.text.Trim ().Length > 0) {
 				Fox.SendToChat (input.text.Trim (),idChat);
 				input.text = string.Empty;
-			} else {}
+			}
 	}
 
 	void FixedUpdate () {

@@ -81,7 +81,7 @@ public class chatUserInfo : MonoBehaviour {
 
 		// friendsList is a comma-separated list of logins; an empty pref gives one empty entry,
 		// which matches no real login.
-		List<string> fr = PlayerPrefs.GetString("friendsList").Split(',').OfType<string>().ToList();
+		List<string> fr = PlayerPrefs.GetString("friendsList").Split(',').ToList();
 
 		foreach(string ff in fr)
 			{if (id_friend == ff) {but_addFriend.SetActive (false);}}
@@ -175,7 +175,7 @@ public class chatUserInfo : MonoBehaviour {
 				if (h.collider != null) {
 					if (h.collider.gameObject == but_addFriend && activButton) {
 					
-						List<string> fr = PlayerPrefs.GetString("friendsList").Split(',').OfType<string>().ToList();
+						List<string> fr = PlayerPrefs.GetString("friendsList").Split(',').ToList();
 				
 							bool isFriend = true;
 
