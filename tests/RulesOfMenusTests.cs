@@ -8,7 +8,7 @@ using Xunit;
 using static MenuScenes;
 using static TableScene;
 
-/// <summary>The rules the menu jobs rest on: levels, shop cards, countdowns, leagues, daily streak,
+/// <summary>The rules the menus rest on: levels, shop cards, countdowns, leagues, daily streak,
 /// fortune cells and shot fouls.</summary>
 public class RulesOfMenusTests : GameTest
 {

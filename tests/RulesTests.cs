@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The refereeing the table's jobs rest on: Rules after a shot, legal balls, the AI's pick.</summary>
+/// <summary>The refereeing the table rests on: Rules after a shot, legal balls, the AI's pick.</summary>
 public class RulesTests : GameTest
 {
     static Rules R => Rules.instance;

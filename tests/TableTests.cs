@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs at the table, played on the example's table scene through Input.</summary>
+/// <summary>Games at the table, played on the example's table scene through Input.</summary>
 public class TableTests : GameTest
 {
     static readonly Vector3 PanelTop = new Vector3(-8f, 2.5f);

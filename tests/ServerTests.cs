@@ -6,10 +6,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The jobs that go through the game server: sign-in, photos, names, championship, global chat,
+/// What goes through the game server: sign-in, photos, names, championship, global chat,
 /// settings sync; each against the stand-in server running in this process.
 /// </summary>
-public class ServerJobsTests : ServerTest
+public class ServerTests : ServerTest
 {
     static readonly Vector2 Size = new Vector2(1.5f, 0.8f);
 
@@ -32,7 +32,7 @@ public class ServerJobsTests : ServerTest
         return Wire(card);
     }
 
-    // ---- 14: sign-in ----
+    // ---- sign-in ----
 
     [Fact]
     public void GuestSignInIsSavedAndUsedOnTheNextStart()
@@ -106,7 +106,7 @@ public class ServerJobsTests : ServerTest
         Assert.Empty(Engine.Errors);
     }
 
-    // ---- 20: avatars and camera photo ----
+    // ---- avatars and camera photo ----
 
     [Fact]
     public void ChosenAvatarAndCameraPhotoReachOtherDevices()
@@ -135,7 +135,7 @@ public class ServerJobsTests : ServerTest
         Assert.Empty(Engine.Errors);
     }
 
-    // ---- 21: change of name ----
+    // ---- change of name ----
 
     [Fact]
     public void ChangedNameIsCleanedAndTheServerUsesIt()
@@ -160,7 +160,7 @@ public class ServerJobsTests : ServerTest
         Assert.Empty(Engine.Errors);
     }
 
-    // ---- 23: championship ----
+    // ---- championship ----
 
     /// <summary>
     /// A rival with 30 points; then this device, past the local leagues, signs in and the start
@@ -283,7 +283,7 @@ public class ServerJobsTests : ServerTest
         return l;
     }
 
-    // ---- 24: global chat ----
+    // ---- global chat ----
 
     [Fact]
     public void GlobalChatSendsReceivesFiltersAndShowsProfiles()
@@ -359,7 +359,7 @@ public class ServerJobsTests : ServerTest
         Assert.Empty(Engine.Errors);
     }
 
-    // ---- 27: settings sync ----
+    // ---- settings sync ----
 
     [Fact]
     public void SettingsAreQueuedKeptOverARestartSentAndDropped()
@@ -377,7 +377,7 @@ public class ServerJobsTests : ServerTest
         Assert.Equal(9, stat.GetInt("countgames"));
     }
 
-    // ---- 28: player photos ----
+    // ---- player photos ----
 
     [Fact]
     public void PhotosAreAskedOnceCachedAndAnnouncedToEveryListener()
@@ -404,7 +404,7 @@ public class ServerJobsTests : ServerTest
         Assert.Same(cards[0].photo.sprite, cards[2].photo.sprite);
     }
 
-    // ---- what the jobs rest on ----
+    // ---- the photo cache ----
 
     [Fact]
     public void NewAvatarIsAskedAgainAfterItsOldPhotoWasCached()

@@ -14,8 +14,8 @@ using static MenuScenes;
 using static TableScene;
 using Object = UnityEngine.Object;
 
-/// <summary>The menu jobs, one test each, run as a player runs them: frames, taps on buttons.</summary>
-public class MenuJobsTests : GameTest
+/// <summary>The menus, one test each, run as a player runs them: frames, taps on buttons.</summary>
+public class MenuTests : GameTest
 {
     void Restart() => MenuScenes.Restart(DataPath);
 
