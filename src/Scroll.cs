@@ -87,15 +87,10 @@ public class Scroll : MonoBehaviour {
 	/// Returns the camera's half-width in world units: orthographicSize times the aspect ratio.
 	/// </summary>
 	float OrthographicWidth(){
-		float screenWidth;
-		float orthographicSize;
-		float aspectRatio;
+		float orthographicSize = Camera.main.orthographicSize;
+		float aspectRatio = (float)Screen.width / Screen.height;
 
-		orthographicSize = Camera.main.orthographicSize;
-		aspectRatio = (float)Screen.width / Screen.height;
-		screenWidth =  orthographicSize * aspectRatio;
-
-		return screenWidth;
+		return orthographicSize * aspectRatio;
 	}
 
 	public void UpPage(){
